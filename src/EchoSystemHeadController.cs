@@ -1,0 +1,148 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Keeps one BoidHeads entry per boid of the BoidSystem on the same object, indexed the same way as
+/// boidSystem.boid.
+/// </summary>
+[Serializable]
+public class EchoSystemHeadController : MonoBehaviour
+{
+    public string headBoneName = "Head";
+    public BoidHeads[] boidFishArray;
+    private BoidSystem boidSystem;
+    public float speed;
+    public bool HeadTrackingSystemActive;
+    public Vector3 headUpVector = Vector3.up;
+    public Vector3 headForwardVector = Vector3.forward;
+    public Vector3 rot;
+    public bool headLimiting = true;
+    public float headSmooth = 0.2f;
+    public float headTurnEffectCoefficient = 0.1f;
+    public float headLimitX = 80.0f;
+    public float headLimitY = 50.0f;
+
+    public virtual void Start()
+    {
+        boidSystem = (BoidSystem)transform.GetComponent(typeof(BoidSystem));
+        if (boidSystem == null)
+            Debug.Log("Error: boisystem script not found.");
+        // The array is sized from boid.Count once, so boids added later get no head entry and
+        // Update indexes only up to this length.
+        boidFishArray = new BoidHeads[boidSystem.boid.Count];
+        Debug.Log("TYPE: " + boidSystem.selfTag);
+        for (int i = 0; i < boidFishArray.Length; i++)
+        {
+            BoidType boid = boidSystem.boid[i];
+            boidFishArray[i] = new BoidHeads();
+            BoidHeads boidFish = boidFishArray[i];
+            // With an empty bone name the head transform stays unset, and headTrack and Update
+            // then read it every frame.
+            if (headBoneName != string.Empty)
+            {
+                boidFish.headTransform = BoneType.findBone(boid.boidTransform, headBoneName);
+                boidFish.headBoneDefaultRotation = boidFish.headTransform.localRotation;
+                Debug.Log("head" + boidFish.headTransform.localRotation);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Wraps an angle into 0..360 by whole turns, e.g. 725 becomes 5 and -30 becomes 330; exactly
+    /// 360 is left as is.
+    /// </summary>
+    public virtual float correctangle(float ang)
+    {
+        for (; ang > 360; ang -= 360)
+        {
+        }
+        for (; ang < 0; ang += 360)
+        {
+        }
+        return ang;
+    }
+
+    public virtual float getAngle(Vector3 pos1, Vector3 pos2)
+    {
+        // Heading in degrees from pos2 to pos1 on the XZ plane, measured from +Z toward +X and
+        // wrapped to 0..360.
+        return correctangle((Mathf.Atan2(pos1.x - pos2.x, pos1.z - pos2.z)) * (180.0f / (float)Mathf.PI));
+    }
+
+    /// <summary>
+    /// Returns how far the look point lies from the body's facing, x as yaw and y as pitch, each in
+    /// -180..180 degrees.
+    /// </summary>
+    public virtual Vector3 headTrack(int boidNo)
+    {
+        Vector3 angle = new Vector3();
+        BoidType boid = boidSystem.boid[boidNo];
+        BoidHeads boidFish = boidFishArray[boidNo];
+        boidFish.lookTimer = boidFish.lookTimer + Time.deltaTime;
+        // A wandering boid looks at its wander target; any other status looks at the closest
+        // target.
+        if (boid.wanderStatus == 1)
+        {
+            boidFish.lookPoint = boid.wanderTargetPos;
+        }
+        else
+        {
+            boidFish.lookPoint = boid.closestTargetPosition;
+        }
+        Vector3 relativePos = boidFish.lookPoint - boidFish.headTransform.position;
+        boidFish.lookAngle.x = (Mathf.Atan2(relativePos.x, relativePos.z)) * (180.0f / (float)Mathf.PI) - 0;
+        float mag = Mathf.Sqrt((relativePos.x * relativePos.x) + (relativePos.z * relativePos.z));
+        // Pitch from the rise over the horizontal distance, e.g. rise 1 over distance 1 gives 45
+        // degrees.
+        boidFish.lookAngle.y = correctangle((Mathf.Atan2(relativePos.y, mag)) * (180.0f / (float)Mathf.PI));
+        Debug.DrawLine(boidFish.headTransform.position, boidFish.lookPoint, Color.magenta);
+        // Calculates the fishs Y angle
+        angle.x = -Mathf.DeltaAngle(boidFish.lookAngle.x, boid.boidTransform.rotation.eulerAngles.y);
+        // DeltaAngle picks the shortest signed difference, so 350 against 10 gives 20 rather than
+        // -340.
+        angle.y = Mathf.DeltaAngle(boidFish.lookAngle.y, boid.boidTransform.rotation.eulerAngles.x);
+        return angle;
+    }
+
+    public virtual void Update()
+    {
+        for (int i = 0; i < boidFishArray.Length; i++)
+        {
+            BoidType boid = boidSystem.boid[i];
+            BoidHeads boidFish = boidFishArray[i];
+            // rotation velocity vector for the head
+            Vector3 headRotVelocity = new Vector3();
+            headRotVelocity += headTrack(i);
+            // If headLimiting is true, set the limiting the angle to head turning for each axis
+            if (headLimiting == true)
+            {
+                // sets up Y axis head limits
+                if (!(headRotVelocity.x <= headLimitX))
+                    headRotVelocity.x = 0;
+                if (!(headRotVelocity.x >= -headLimitX))
+                    headRotVelocity.x = 0;
+                // sets up X axis head limits
+                if (!(headRotVelocity.y <= headLimitY))
+                    headRotVelocity.y = 0;
+                if (!(headRotVelocity.y >= -headLimitY))
+                    headRotVelocity.y = 0;
+            }
+            // Lerp the current rotation value of the head to the rotation velocity with smooth angles.
+            // This prevents snapping of the head transform when smooth is small. 
+            boidFish.headRotx = Mathf.LerpAngle(boidFish.headRotx, headRotVelocity.x, headSmooth);
+            boidFish.headRoty = Mathf.LerpAngle(boidFish.headRoty, headRotVelocity.y, headSmooth);
+            // Quaternion angle axis for X rotation
+            Quaternion headRotX = Quaternion.AngleAxis((boidFish.headRotx), headUpVector);
+            // Quaternion angle axis for Y rotation
+            Quaternion headRotY = Quaternion.AngleAxis((boidFish.headRoty), headForwardVector);
+            // final quaternion of the head rotations
+            Quaternion finalRotation = boidFish.headBoneDefaultRotation * headRotX;
+            finalRotation *= headRotY;
+            boidFish.headTransform.localRotation = finalRotation;
+        }
+    }
+
+    public virtual void Main()
+    {
+    }
+}

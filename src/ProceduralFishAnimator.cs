@@ -1,0 +1,158 @@
+using UnityEngine;
+
+using System;
+using Boo.Lang;
+using UnityScript.Lang;
+
+[Serializable]
+public class BoidFish
+{
+	public Transform mainBone;
+
+	public Transform headBone;
+
+	public Transform tailBone;
+
+	public Quaternion headBoneDefaultRotation;
+
+	public Quaternion mainBoneDefaultRotation;
+
+	public Quaternion tailBoneDefaultRotation;
+
+	public float freqTimer;
+
+	public BoidFish()
+	{
+		headBoneDefaultRotation = Quaternion.identity;
+		mainBoneDefaultRotation = Quaternion.identity;
+		tailBoneDefaultRotation = Quaternion.identity;
+	}
+}
+
+[Serializable]
+public class ProceduralFishAnimator : MonoBehaviour
+{
+	private BoidSystem boidSystem;
+
+	public float amp = 10;
+
+	public float freq = 80;
+
+	public float ossilationHeadBendFactor = 0.6f;
+
+	public string mainBoneName = "Mothership";
+
+	public string headBoneName = "Head";
+
+	public string tailBoneName = "Bone";
+
+	public BoidFish[] boidFishArray;
+
+	public Vector3 ossilationAxis = new Vector3( 0, 1, 0 );
+
+	public bool velocityDependedOssilation = true;
+
+	public virtual void Start()
+	{
+		boidSystem = (BoidSystem)((Component)((Component)this).transform).GetComponent( typeof(BoidSystem) );
+		if ( boidSystem  ==  (null) )
+		{
+			Debug.Log( "Error: boisystem script not found." );
+		}
+		// One BoidFish is made per boid that exists at Start. If boidSystem is null this line
+		// still throws after the log.
+		boidFishArray = new BoidFish[boidSystem.boid.Count];
+		for ( int i = 0; i < Extensions.get_length( (System.Array)boidFishArray ); i++ )
+		{
+			BoidType boid = boidSystem.boid[i];
+			boidFishArray[i] = new BoidFish();
+			BoidFish fish = boidFishArray[i];
+			// An empty bone name skips that bone. The tail bone is used unconditionally in
+			// animate, so it must be found.
+			if ( mainBoneName != string.Empty )
+			{
+				fish.mainBone = BoneType.findBone( boid.boidTransform, mainBoneName );
+				fish.mainBoneDefaultRotation = fish.mainBone.localRotation;
+			}
+			if ( headBoneName != string.Empty )
+			{
+				fish.headBone = BoneType.findBone( boid.boidTransform, headBoneName );
+				fish.headBoneDefaultRotation = fish.headBone.localRotation;
+			}
+			if ( tailBoneName != string.Empty )
+			{
+				fish.tailBone = BoneType.findBone( boid.boidTransform, tailBoneName );
+				fish.tailBoneDefaultRotation = fish.tailBone.localRotation;
+			}
+		}
+	}
+	
+	public virtual float correctangle( float ang )
+	{
+		while ( ang > 360 )
+		{
+			ang -= 360;
+		}
+		while ( ang < 0 )
+		{
+			ang += 360;
+		}
+		return ang;
+	}
+
+	public virtual float getAngle( Vector3 pos1, Vector3 pos2 )
+	{
+		return correctangle( Mathf.Atan2( pos1.x - pos2.x, pos1.z - pos2.z ) * 57.29578f );
+	}
+
+	public virtual void animate( int boidNo )
+	{
+		BoidType boid = boidSystem.boid[boidNo];
+		BoidFish fish = boidFishArray[boidNo];
+		float swimSpeedFactorAcc;
+		// This factor is computed only while the boid is accelerating and is never used below.
+		if ( !(boid.lastVel.magnitude >= boid.vel.magnitude) )
+		{
+			swimSpeedFactorAcc = boid.realVelocity.magnitude / boid.currentMaxSpeed;
+		}
+		else
+		{
+			swimSpeedFactorAcc = 0;
+		}
+		if ( velocityDependedOssilation )
+		{
+			// The wave phase advances in proportion to speed relative to max speed, clamped to
+			// 0..10. With freq 80, half speed and a 0.02 s frame, that adds 0.8 rad.
+			fish.freqTimer = fish.freqTimer + Time.deltaTime * freq * Mathf.Clamp( boid.realVelocity.magnitude / boid.currentMaxSpeed, 0, 10 );
+		}
+		else
+		{
+			fish.freqTimer = fish.freqTimer + Time.deltaTime * freq;
+		}
+		Quaternion triQuat = fish.tailBoneDefaultRotation;
+		// The velocity term is multiplied by 0, so the amplitude is always amp.
+		float osc = Mathf.Sin( fish.freqTimer ) * amp * ( 0f * boid.vel.magnitude + 1f );
+		triQuat = triQuat * Quaternion.Euler( ossilationAxis * osc );
+		fish.tailBone.localRotation = triQuat;
+		Quaternion headQuat = fish.headBoneDefaultRotation;
+		// The head swings in phase with the tail, scaled by the bend factor. With the defaults
+		// that is at most 6 degrees when the tail swings 10.
+		headQuat = headQuat * Quaternion.Euler( ossilationAxis * osc * ossilationHeadBendFactor );
+		if ( fish.headBone  !=  (null) )
+		{
+			fish.headBone.localRotation = headQuat;
+		}
+	}
+
+	public virtual void Update()
+	{
+		for ( int i = 0; i < Extensions.get_length( (System.Array)boidFishArray ); i++ )
+		{
+			animate( i );
+		}
+	}
+
+	public virtual void Main()
+	{
+	}
+}

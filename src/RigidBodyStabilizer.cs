@@ -1,0 +1,32 @@
+using UnityEngine;
+
+using System;
+using Boo.Lang;
+using UnityScript.Lang;
+
+[Serializable]
+public class RigidBodyStabilizer : MonoBehaviour
+{
+	public float stability = 0.3f;
+
+	public float speed = 2f;
+
+	public Vector3 midirection = new Vector3( 0, 1, 0 );
+
+	public virtual void Start()
+	{
+	}
+
+	public virtual void FixedUpdate()
+	{
+		// Predicts where up will point after the current spin, then applies torque toward
+		// midirection. A lower speed looks further ahead, and the torque grows with speed squared.
+		Vector3 wantedDir = Quaternion.AngleAxis( ( ( ( (Rigidbody)((Component)this).GetComponent( typeof(Rigidbody) ) ).angularVelocity ).magnitude ) * 57.29578f * stability / speed, ( (Rigidbody)((Component)this).GetComponent( typeof(Rigidbody) ) ).angularVelocity ) * ( (Component)this ).transform.up;
+		Vector3 correctDir = Vector3.Cross( wantedDir, midirection );
+		( (Rigidbody)((Component)this).GetComponent( typeof(Rigidbody) ) ).AddTorque( correctDir * speed * speed );
+	}
+
+	public virtual void Main()
+	{
+	}
+}
