@@ -1079,9 +1079,7 @@ public class BoidSystem : MonoBehaviour
 		}
 		if (!(result.y >= bounds.min.y))
 		{
-			// Below the floor the y step is added instead; since the offset is negative here the
-			// result still lies below the current height.
-			result.y = currentPos.y + offset.y * factor;
+			result.y = currentPos.y - offset.y * factor;
 		}
 		if (!(result.x >= bounds.min.x))
 		{
@@ -1624,7 +1622,7 @@ public class BoidSystem : MonoBehaviour
 
 	public virtual void SetTransforms(BoidType _boid)
 	{
-		if (!_boid.boidTransform || !_boid.mainRigidBody)
+		if (!_boid.boidTransform)
 		{
 			return;
 		}

@@ -81,7 +81,7 @@ public class EchoSystemHeadController : MonoBehaviour
         boidFish.lookTimer = boidFish.lookTimer + Time.deltaTime;
         // A wandering boid looks at its wander target; any other status looks at the closest
         // target.
-        if (boid.wanderStatus == 1)
+        if (boid.mentalState == MentalState.wandering)
         {
             boidFish.lookPoint = boid.wanderTargetPos;
         }

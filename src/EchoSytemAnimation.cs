@@ -187,9 +187,8 @@ public class EchoSytemAnimation : MonoBehaviour
     public virtual void Animate()
     {
         float temp2 = new Vector3(boid.realVelocity.x, 0, boid.realVelocity.z).magnitude;
-        // Speed as a fraction of current max; a currentMaxSpeed of zero makes this infinite or
-        // NaN.
-        float temp3 = temp2 / boid.currentMaxSpeed;
+        // Speed as a fraction of current max; a resting boid (max 0) counts as standing.
+        float temp3 = boid.currentMaxSpeed > 0 ? temp2 / boid.currentMaxSpeed : 0;
         if (mechanim)
         {
             _animator.SetFloat(mechanimSpeedText, temp3);

@@ -123,7 +123,7 @@ public class ProceduralFishAnimator : MonoBehaviour
 		{
 			// The wave phase advances in proportion to speed relative to max speed, clamped to
 			// 0..10. With freq 80, half speed and a 0.02 s frame, that adds 0.8 rad.
-			fish.freqTimer = fish.freqTimer + Time.deltaTime * freq * Mathf.Clamp( boid.realVelocity.magnitude / boid.currentMaxSpeed, 0, 10 );
+			fish.freqTimer = fish.freqTimer + Time.deltaTime * freq * Mathf.Clamp( boid.currentMaxSpeed > 0 ? boid.realVelocity.magnitude / boid.currentMaxSpeed : 0, 0, 10 );
 		}
 		else
 		{
