@@ -317,14 +317,15 @@ namespace UnityEngine
 				{
 					float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
 					float depth = Mathf.Min(up, down);
-					if (depth > 0 && depth < best)
+					if (depth < best)
 					{
 						best = depth;
 						axis = i;
 						move = up < down ? up : -down;
 					}
 				}
-				if (axis >= 0)
+				// Touching is not overlapping.
+				if (best > 1e-5f)
 					total[axis] += move;
 			}
 			return total;
