@@ -49,7 +49,7 @@ public class TailBoneNew
 	public virtual void Init( int _numNodes, float _skinWidth, float _skinHeight, Transform[] bones )
 	{
 		particle = new ElasticNode[_numNodes];
-		@object = new Transform[_numNodes];
+		@object = bones;
 		defaultRotation = new Vector3[_numNodes];
 	}
 
