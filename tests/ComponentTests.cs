@@ -439,6 +439,7 @@ public class ComponentTests
 		var gui = Scene.Object("Targets", at).AddComponent<TargetManagerGUI>();
 		gui.targetTransform = marks;
 		gui.audioSource = gui.gameObject.AddComponent<AudioSource>();
+		gui.animationCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 		gui.audioClip = new[] { AudioClip.Create("show", 10, 1, 100, false), AudioClip.Create("hide", 10, 1, 100, false) };
 		return gui;
 	}
@@ -455,7 +456,10 @@ public class ComponentTests
 		Assert.All(marks, m => Assert.Equal(1, m.color.a, 2));
 		gui.Hide();
 		Assert.True(a.clip == gui.audioClip[1] && a.isPlaying);
+		F();
+		Assert.Equal(0, gui.guiAlpha);
 		Scene.Run(1);
+		Assert.Equal(1, gui.guiAlpha, 2);
 		for (int i = 0; i < 3; i++)
 			Near(shown[i] + (shown[i] - Vector3.up * 2 / 3) * 1.5f, marks[i].transform.position);
 		Assert.All(marks, m => Assert.Equal(0, m.color.a, 2));
