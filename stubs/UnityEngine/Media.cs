@@ -303,7 +303,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(string name) { return keysDown.Contains(name); }
 		public static bool GetMouseButton(int button) { return held.Contains(button); }
-		public static bool GetMouseButtonDown(int button) { return down.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return up.Contains(button); }
 
 		public static bool GetButtonDown(string buttonName)
