@@ -236,7 +236,6 @@ namespace UnityEngine
 			public string kind;
 			public Rect rect;
 			public string text;
-			public Color color;
 		}
 
 		internal static readonly List<Drawn> drawn = new List<Drawn>();
@@ -246,7 +245,7 @@ namespace UnityEngine
 
 		internal static void Reset() { drawn.Clear(); }
 
-		static void Add(string kind, Rect rect, string text) { drawn.Add(new Drawn { kind = kind, rect = rect, text = text, color = color }); }
+		static void Add(string kind, Rect rect, string text) { drawn.Add(new Drawn { kind = kind, rect = rect, text = text }); }
 
 		public static void Box(Rect position, Texture image) { Add("Box", position, null); }
 		public static void Box(Rect position, string text) { Add("Box", position, text); }

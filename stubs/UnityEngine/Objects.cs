@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class Object
 	{
 		[NonSerialized] internal bool destroyed;
-		[NonSerialized] internal bool destroyQueued;
 
 		public virtual string name { get; set; }
 
@@ -47,7 +46,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
+			var source = (GameObject)original;
 			var map = new Dictionary<object, object>();
 			GameObject copy = Cloner.CloneTree(source, null, map);
 			copy.name = source.name + "(Clone)";
@@ -127,8 +126,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
 		// Calls the method on every script of the object; a method that returns IEnumerator runs as a
 		// coroutine. With no receiver Unity logs an error.
 		public void SendMessage(string methodName, object value)
@@ -139,7 +136,7 @@ namespace UnityEngine
 				var script = c as MonoBehaviour;
 				if (script == null || script.destroyed)
 					continue;
-				if (World.CallMessage(script, methodName, value == null ? new object[0] : new[] { value }, true))
+				if (World.CallMessage(script, methodName, new[] { value }))
 					received = true;
 			}
 			if (!received)

@@ -46,13 +46,16 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool isTrigger;
-		public bool enabled = true;
 
 		public abstract Bounds bounds { get; }
 
 		// Distance along a unit ray to the surface, with the surface normal; a ray that starts inside
-		// does not hit. radius grows the shape, for sphere casts.
-		internal abstract bool Intersect(Vector3 origin, Vector3 direction, float radius, out float distance, out Vector3 normal);
+		// does not hit. radius grows the shape, for sphere casts. Here the shape is the bounding box.
+		internal virtual bool Intersect(Vector3 origin, Vector3 direction, float radius, out float distance, out Vector3 normal)
+		{
+			Bounds b = bounds;
+			return Slab(origin - b.center, direction, b.extents + Vector3.one * radius, out distance, out normal);
+		}
 
 		internal static bool Slab(Vector3 origin, Vector3 direction, Vector3 half, out float distance, out Vector3 normal)
 		{
@@ -93,7 +96,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal bool Live { get { return !destroyed && enabled && gameObject.activeInHierarchy; } }
+		internal bool Live { get { return !destroyed && gameObject.activeInHierarchy; } }
 
 		internal Rigidbody AttachedBody
 		{
@@ -130,11 +133,7 @@ namespace UnityEngine
 		internal override bool Intersect(Vector3 origin, Vector3 direction, float radius, out float distance, out Vector3 normal)
 		{
 			if (radius > 0)
-			{
-				Bounds b = bounds;
-				bool hit = Slab(origin - b.center, direction, b.extents + Vector3.one * radius, out distance, out normal);
-				return hit;
-			}
+				return base.Intersect(origin, direction, radius, out distance, out normal);
 			Vector3 localOrigin = transform.InverseTransformPoint(origin);
 			Vector3 localDir = transform.InverseTransformPoint(origin + direction) - localOrigin;
 			bool found = Slab(localOrigin - center, localDir, size * 0.5f, out distance, out normal);
@@ -196,12 +195,6 @@ namespace UnityEngine
 				float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
 				return new Bounds(transform.position + Vector3.Scale(center, s), new Vector3(r * 2, Mathf.Max(height * Mathf.Abs(s.y), r * 2), r * 2));
 			}
-		}
-
-		internal override bool Intersect(Vector3 origin, Vector3 direction, float castRadius, out float distance, out Vector3 normal)
-		{
-			Bounds b = bounds;
-			return Slab(origin - b.center, direction, b.extents + Vector3.one * castRadius, out distance, out normal);
 		}
 
 		// Moves and stops on solid colliders; grounded when it stands on one after a move that

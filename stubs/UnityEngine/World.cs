@@ -55,14 +55,9 @@ namespace UnityEngine
 		}
 
 		// Calls a message method; one that returns IEnumerator runs as a coroutine.
-		internal static bool CallMessage(MonoBehaviour script, string name, object[] args, bool anyArgs = false)
+		internal static bool CallMessage(MonoBehaviour script, string name, object[] args)
 		{
 			MethodInfo method = Find(script.GetType(), name, args.Length);
-			if (method == null && anyArgs && args.Length == 1)
-			{
-				method = Find(script.GetType(), name, 0);
-				args = new object[0];
-			}
 			if (method == null)
 				return false;
 			object result;
@@ -138,7 +133,6 @@ namespace UnityEngine
 
 		internal static void QueueDestroy(Object obj)
 		{
-			obj.destroyQueued = true;
 			destroyQueue.Add(obj);
 		}
 
