@@ -1178,11 +1178,16 @@ public class BoidSystem : MonoBehaviour
 		// timer-driven state rotation in Mentalist run.
 		if (targetSystem)
 		{
-			// With no visible target the boid is moved off targeting at once, to a random enabled
-			// state other than targeting.
+			// With no visible target a targeting boid is moved off targeting at once, to a random
+			// enabled state other than targeting; the others go on with the timed rotation.
 			if (!_boid.closestTargetFound)
 			{
-				NextMentalState(MentalState.targeting, _boid);
+				if (_boid.mentalState == MentalState.targeting)
+				{
+					NextMentalState(MentalState.targeting, _boid);
+					return;
+				}
+				Mentalist(_boid);
 				return;
 			}
 			if (hungerSystem)
@@ -1291,14 +1296,15 @@ public class BoidSystem : MonoBehaviour
 			{
 				_boid.alignmentForce = alignmentWeight * _boid.Alignment(meanVelocity) / weightSum;
 			}
+			// seperationForce holds the raw sum from CalculateFlockingCoroutine; only its weighted
+			// share is steered by, so the sum stays as refreshed.
+			Vector3 seperationShare = Vector3.zero;
 			if (!(seperationWeight <= 0f))
 			{
-				// seperationForce holds the raw sum from CalculateFlockingCoroutine and is
-				// rescaled in place, so this relies on that refresh running between steps.
-				_boid.seperationForce = seperationWeight * _boid.seperationForce / weightSum;
+				seperationShare = seperationWeight * _boid.seperationForce / weightSum;
 			}
 			SetBoid2NoTarget(_boid);
-			steer += (_boid.seperationForce + _boid.alignmentForce + _boid.cohesionForce).normalized;
+			steer += (seperationShare + _boid.alignmentForce + _boid.cohesionForce).normalized;
 		}
 		if (_boid.mentalState == MentalState.wandering)
 		{
@@ -1510,19 +1516,23 @@ public class BoidSystem : MonoBehaviour
 		{
 			return;
 		}
-		// Dead swimmers float with all constraints removed; other animals fall under gravity. This
-		// needs a Rigidbody on every boid.
-		if (_boid.animalType == AnimalType.swimming)
+		// Dead swimmers float with all constraints removed; other animals fall under gravity.
+		// Boids without a Rigidbody die without these body settings.
+		Rigidbody body = _boid.boidTransform.GetComponent<Rigidbody>();
+		if (body)
 		{
-			_boid.boidTransform.GetComponent<Rigidbody>().useGravity = false;
-			_boid.boidTransform.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
+			if (_boid.animalType == AnimalType.swimming)
+			{
+				body.useGravity = false;
+				body.constraints = RigidbodyConstraints.None;
+			}
+			else
+			{
+				body.useGravity = true;
+			}
+			body.drag = 1f;
+			body.angularDrag = 1f;
 		}
-		else
-		{
-			_boid.boidTransform.GetComponent<Rigidbody>().useGravity = true;
-		}
-		_boid.boidTransform.GetComponent<Rigidbody>().drag = 1f;
-		_boid.boidTransform.GetComponent<Rigidbody>().angularDrag = 1f;
 		_boid.causeOfDeath = causeOfDeath;
 		StartCoroutine(RemoveBoid(_boid, _decomposeTime));
 	}
@@ -1626,13 +1636,12 @@ public class BoidSystem : MonoBehaviour
 		{
 			return;
 		}
-		// Move runs before the realVelocity sample, so lastPos minus the new position spans
-		// exactly one physics step; this points opposite to travel and is capped at
-		// currentMaxSpeed.
+		// Move runs before the realVelocity sample, so the new position minus lastPos spans
+		// exactly one physics step; this points along travel and is capped at currentMaxSpeed.
 		_boid.Move();
-		// Worked example: a boid moving from x = 0 to x = 0.2 in a 0.02 s step gives (0 - 0.2) /
-		// 0.02 = -10 on x before clamping.
-		_boid.realVelocity = Vector3.ClampMagnitude((_boid.lastPos - _boid.boidTransform.position) / Time.fixedDeltaTime, _boid.currentMaxSpeed);
+		// Worked example: a boid moving from x = 0 to x = 0.2 in a 0.02 s step gives (0.2 - 0) /
+		// 0.02 = 10 on x before clamping.
+		_boid.realVelocity = Vector3.ClampMagnitude((_boid.boidTransform.position - _boid.lastPos) / Time.fixedDeltaTime, _boid.currentMaxSpeed);
 		_boid.lastPos = _boid.boidTransform.position;
 	}
 

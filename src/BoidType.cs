@@ -172,7 +172,7 @@ public class BoidType
 
 	public bool useAstar = false;
 	public UnityScript.Lang.Array aStarPath = new UnityScript.Lang.Array();
-	public string navMeshAreaName;
+	public string navMeshAreaName = "Walkable";
 	public UnityEngine.AI.NavMeshPath navPath;
 
 	public FlirtType flirtType = FlirtType.neutral;//when boid flirt what type of emotions will boid have
@@ -389,10 +389,10 @@ public class BoidType
 		isGrounded = false;	
 		int layerMask = 1 << 0;
 		// Starting 0.1 above pos stops a boid resting exactly on the surface from casting from
-		// inside the collider and missing it.
+		// inside the collider and missing it; the ray reaches a little past groundOffset below pos.
 		Ray ray = new Ray(pos + new Vector3(0, 0.1f, 0), Vector3.down);
-		Debug.DrawLine(ray.origin, ray.origin + ray.direction * groundOffset, Color.green);
-		if (Physics.Raycast(ray, out hit, groundOffset)) {
+		Debug.DrawLine(ray.origin, ray.origin + ray.direction * (groundOffset + 0.11f), Color.green);
+		if (Physics.Raycast(ray, out hit, groundOffset + 0.11f)) {
 			float distanceToGround = hit.distance;
 			groundNormal = hit.normal;
 			isGrounded = true;
@@ -530,9 +530,9 @@ public class BoidType
 				isGrounded = true;
 			} else {
 				vec = vel;
-				// When the controller is airborne the vertical part becomes gravity * dt; the
-				// whole vec is multiplied by dt again in Move below.
-				vec.y = gravity * Time.fixedDeltaTime;
+				// When the controller is airborne the vertical part becomes gravity; the whole vec
+				// is multiplied by dt in Move below.
+				vec.y = gravity;
 				isGrounded = false;
 			}
 			characterController.Move(vec * Time.fixedDeltaTime); //processing movement based on vel
@@ -939,8 +939,6 @@ public class BoidType
 			float maxDistance = 15f;
 			Vector3 randomPoint = center + UnityEngine.Random.insideUnitSphere * range; 
 			UnityEngine.AI.NavMeshHit hit = new UnityEngine.AI.NavMeshHit();
-			// GetAreaFromName returns -1 for an unknown name. Shifting by -1 uses only the low
-			// five bits of the shift count, so the mask ends up as bit 31.
 			int layerMask = 1 << UnityEngine.AI.NavMesh.GetAreaFromName (navMeshAreaName); //range of area to be raycasted
 			if (UnityEngine.AI.NavMesh.SamplePosition(randomPoint, out hit, maxDistance, layerMask))
 			{

@@ -117,9 +117,23 @@ public class BoidSystemTests
 	}
 
 	[Fact]
-	public void BoidsFleePredatorsWithinFleeRadius()
+	public void FlockWithOnlyCohesionDrawsTogether()
+	{
+		BoidSystem flock = Kind("flock", Cube(), MovementType.rigidbody, AnimalType.swimming, new Vector3(0, 10, -2), new Vector3(0, 10, 2));
+		flock.flockingSystem = true;
+		flock.centerCohesionWeight = 1;
+		flock.centerCohesionRadius = 3;
+		Scene.Run(0.75f);
+		Assert.True(Gap(flock.boid[0], flock.boid[1].pos) < 2);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void BoidsFleePredatorsWithinFleeRadius(bool useNavMesh)
 	{
 		BoidSystem fish = Fish(Cube(), new Vector3(0, 10, 0), new Vector3(20, 10, 0));
+		fish.useNavMesh = useNavMesh;
 		fish.fleeSystem = true;
 		fish.predatorTags = new[] { "shark" };
 		fish.predatorTypeCount = 1;
@@ -183,6 +197,20 @@ public class BoidSystemTests
 	}
 
 	[Fact]
+	public void WalkersWithoutARigidbodyDieOfAgeAndAreRemoved()
+	{
+		Scene.Ground();
+		BoidSystem deer = Kind("deer", Cube(), MovementType.characterController, AnimalType.walking, new Vector3(0, 1, 0));
+		deer.minLifeTime = deer.maxLifeTime = 0.5f;
+		deer.decomposeTime = 0.1f;
+		Host.Frame(0.02f);
+		BoidType b = deer.boid[0];
+		Scene.Run(0.8f);
+		Assert.Equal("natural", b.causeOfDeath);
+		Assert.Empty(deer.boid);
+	}
+
+	[Fact]
 	public void DecisionPutsFleeingBeforeTargetsAndTargetsBeforeTheStateRotation()
 	{
 		BoidSystem s = Scene.Species("fish", Cube());
@@ -202,6 +230,12 @@ public class BoidSystemTests
 		b.closestTargetFound = false;
 		s.Decision(b);
 		Assert.NotEqual(MentalState.targeting, b.mentalState);
+		s.ChangeMentalState(b, MentalState.wandering, 0.05f);
+		s.Decision(b);
+		s.Decision(b);
+		Assert.Equal(MentalState.wandering, b.mentalState);
+		s.Decision(b);
+		Assert.NotEqual(MentalState.wandering, b.mentalState);
 		s.hungerSystem = false;
 		s.priorTargetTrigger = true;
 		b.closestTargetFound = true;

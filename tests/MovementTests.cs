@@ -58,6 +58,7 @@ public class MovementTests
 			// walkSpeed 2 for 2 s allows at most 4 units.
 			Assert.True(distance > 0.05f && distance < 4.5f, movement + " moved " + distance);
 			Assert.True(Bottom(b) < 0.3f, movement + " did not come down: " + Bottom(b));
+			Assert.True(Vector3.Dot(b.realVelocity, b.boidTransform.forward) > 0, movement + " realVelocity against travel");
 		}
 	}
 
@@ -80,7 +81,7 @@ public class MovementTests
 		system.wallAvoidanceRadius = 3;
 		Host.Frame(0.02f);
 		BoidType b = system.boid[0];
-		for (int i = 0; i < 20 && b.mentalState != MentalState.targeting; i++)
+		for (int i = 0; i < 20 && !(b.closestTargetFound && b.mentalState == MentalState.targeting); i++)
 			Host.Frame(0.02f);
 		Assert.Equal(MentalState.targeting, b.mentalState);
 		Assert.True(b.collisionAlert);
@@ -134,9 +135,12 @@ public class MovementTests
 		Assert.False(b.isGrounded);
 		Near(new Vector3(0.02f, 2.9f, 0), b.boidTransform.position);
 		b.boidTransform.position = b.pos = new Vector3(0, 0.3f, 0);
-		b.Move();
-		Assert.True(b.isGrounded);
-		Near(new Vector3(0.02f, 0.5f, 0), b.boidTransform.position);
+		for (int i = 1; i <= 5; i++)
+		{
+			b.Move();
+			Assert.True(b.isGrounded);
+			Near(new Vector3(0.02f * i, 0.5f, 0), b.boidTransform.position);
+		}
 	}
 
 	[Fact]
@@ -148,13 +152,17 @@ public class MovementTests
 		b.vel = new Vector3(1, 0, 0);
 		b.Move();
 		Assert.False(b.isGrounded);
-		Assert.Equal(0.02f, b.boidTransform.position.x, 4);
-		Assert.True(b.boidTransform.position.y < 5);
-		b.boidTransform.position = new Vector3(0, 1.001f, 0);
+		Near(new Vector3(0.02f, 4.9f, 0), b.boidTransform.position);
+		b.boidTransform.position = new Vector3(0, 2, 0);
+		for (int i = 0; i < 50 && !b.isGrounded; i++)
+			b.Move();
+		Assert.True(b.isGrounded);
+		Vector3 landed = b.boidTransform.position;
+		Assert.Equal(1, landed.y, 2);
 		b.Move();
 		b.Move();
 		Assert.True(b.isGrounded);
-		Near(new Vector3(0.04f, 1, 0), b.boidTransform.position);
+		Near(landed + new Vector3(0.04f, 0, 0), b.boidTransform.position);
 	}
 
 	[Fact]
