@@ -98,9 +98,9 @@ public class EchoSystemHeadController : MonoBehaviour
         Debug.DrawLine(boidFish.headTransform.position, boidFish.lookPoint, Color.magenta);
         // Calculates the fishs Y angle
         angle.x = -Mathf.DeltaAngle(boidFish.lookAngle.x, boid.boidTransform.rotation.eulerAngles.y);
-        // DeltaAngle picks the shortest signed difference, so 350 against 10 gives 20 rather than
-        // -340.
-        angle.y = Mathf.DeltaAngle(boidFish.lookAngle.y, boid.boidTransform.rotation.eulerAngles.x);
+        // Unity pitches nose-down positive, so the body's pitch is negated. DeltaAngle picks the
+        // shortest signed difference, so 350 against 10 gives 20 rather than -340.
+        angle.y = Mathf.DeltaAngle(boidFish.lookAngle.y, -boid.boidTransform.rotation.eulerAngles.x);
         return angle;
     }
 

@@ -203,8 +203,8 @@ public class EchoSytemAnimation : MonoBehaviour
             else
                 _animator.SetBool(mechanimDieText, false);
             AnimatorStateInfo State = _animator.GetCurrentAnimatorStateInfo(0);
-            // Playback speed follows movement only while the state named "Blend Tree" is active.
-            if (State.nameHash == Animator.StringToHash("Blend Tree"))
+            // Playback speed follows movement only while the base layer's "Blend Tree" is active.
+            if (State.nameHash == Animator.StringToHash("Base Layer.Blend Tree"))
                 _animator.speed = temp3 * walkAnimCoefficient;
         }
         else

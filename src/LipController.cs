@@ -120,7 +120,7 @@ public class LipController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts a clip only when none is playing, so repeated calls while the mouth is open do not
+	/// Starts a clip only when none is playing, so repeated calls while the mouth opens do not
 	/// restart it. Fleeing scales the pitch range by 1.5, so a range of 1..2 becomes 1.5..3.
 	/// </summary>
 	public virtual void OpenSound()
@@ -146,6 +146,7 @@ public class LipController : MonoBehaviour
 
 	public virtual void AnimateOpening()
 	{
+		OpenSound();
 		// The timer runs from 0 (closed) to 1 (open). At speed factor 4 and opening speed 1 it
 		// takes 0.25 s to open fully.
 		lipBoneBottom.timer = lipBoneBottom.timer + UnityEngine.Time.deltaTime * speedFactor * lipBoneOpeningSpeed;

@@ -43,7 +43,7 @@ public class NewBoneSpringer : MonoBehaviour
 
 	public Vector3 eulerAngleOffset = new Vector3( 0, -90, 0 );
 
-	public Vector3 upVec = new Vector3( 0, -1, 0 );
+	public Vector3 upVec = new Vector3( 0, 1, 0 );
 
 	public Vector3 bboneAxis = new Vector3( 1, 0, 0 );
 

@@ -3,7 +3,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 {
 	/// <summary>
 	/// Each marker's target position and fade come from targetState; Start snaps every marker to
-	/// centerPosition so the first show spreads them outward.
+	/// the centre of their places so the first show spreads them outward.
 	/// </summary>
 	public UnityEngine.GUITexture[] targetTransform;
 	private UnityEngine.Vector3[] targetDefaultPositions;
@@ -43,10 +43,10 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		centerPosition /= targetTransform.Length;
 		for (int j = (int) 0; j < targetTransform.Length; j++)
 		{
-			targetTransform[j].transform.position = centerPosition;
+			targetTransform[j].transform.position = centerPosition + this.transform.position;
 			// Pushes each marker 1.5 times its offset from the centre further out, so hiding both
 			// spreads and fades.
-			targetHidingPositions[j] = (targetDefaultPositions[j] + (targetDefaultPositions[j] - centerPosition) * 1.5F) - this.transform.position;
+			targetHidingPositions[j] = (targetDefaultPositions[j] + (targetDefaultPositions[j] - centerPosition) * 1.5F);
 		}
 		// Syncing here keeps the first Update from treating the initial state as a change.
 		lastTargetState = targetState;

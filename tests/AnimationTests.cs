@@ -364,6 +364,9 @@ public class AnimationTests
 	{
 		Transform[] bones = Tail();
 		bones[0].gameObject.AddComponent<NewBoneSpringer>().@object = bones;
+		Quaternion rest = bones[1].rotation;
+		Frame();
+		Assert.True(Turned(bones[1].rotation, rest) < 0.5f);
 		Assert.True(Sway(bones).moving > 10);
 	}
 

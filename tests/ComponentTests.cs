@@ -64,11 +64,12 @@ public class ComponentTests
 	public void HeadsTurnTowardLookPointWithinLimits()
 	{
 		BoidSystem s = Fish();
-		s.gameObject.AddComponent<EchoSystemHeadController>();
-		var look = new[] { new Vector2(-45, 0), new Vector2(-45, 0), new Vector2(100, 0), new Vector2(-100, 0), new Vector2(30, 60), new Vector2(30, -60), new Vector2(30, 40) };
+		s.gameObject.AddComponent<EchoSystemHeadController>().headForwardVector = Vector3.right;
+		var look = new[] { new Vector2(-45, 0), new Vector2(-45, 0), new Vector2(100, 0), new Vector2(-100, 0), new Vector2(30, 60), new Vector2(30, -60), new Vector2(30, 40), new Vector2(0, 0) };
 		for (int i = 0; i < look.Length; i++)
 			Scene.Creature("fish", new Vector3(i * 5, 5, 0));
 		Pause(s);
+		s.boid[7].boidTransform.rotation = Quaternion.Euler(-10, 0, 0);
 		for (int i = 0; i < look.Length; i++)
 		{
 			Vector3 at = Head(s.boid[i]).position;
@@ -83,11 +84,10 @@ public class ComponentTests
 		Turned(Dir(-45, 0), h[1].forward);
 		Turned(Vector3.forward, h[2].forward);
 		Turned(Vector3.forward, h[3].forward);
-		for (int i = 4; i < 7; i++)
-			Turned(Dir(30, 0), h[i].forward);
-		Turned(Vector3.up, h[4].up);
-		Turned(Vector3.up, h[5].up);
-		Assert.InRange(Vector3.Angle(h[6].up, Vector3.up), 39, 41);
+		Turned(Dir(30, 0), h[4].forward);
+		Turned(Dir(30, 0), h[5].forward);
+		Turned(Dir(30, 40), h[6].forward);
+		Turned(Vector3.forward, h[7].forward);
 	}
 
 	[Fact]
@@ -201,30 +201,30 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void OpenSoundByMentalState()
+	public void JawSoundsAsItOpensByMentalState()
 	{
 		BoidSystem s = Fish();
 		GameObject prefab = new GameObject("Voice");
 		prefab.AddComponent<AudioSource>();
 		LipController lip = Lip(0);
 		lip.soundSystem = true;
-		lip.attackSound = AudioClip.Create("attack", 100, 1, 100, false);
-		lip.idleSound = AudioClip.Create("idle", 100, 1, 100, false);
+		lip.attackSound = AudioClip.Create("attack", 50, 1, 100, false);
+		lip.idleSound = AudioClip.Create("idle", 50, 1, 100, false);
 		lip.pitchRange = new Vector2(1, 1.2f);
 		lip.customAudioSourcePrefab = prefab;
+		lip.biteTargetMouthReadyDistance = 5;
+		lip.minBiteTime = lip.maxBiteTime = 1;
 		Pause(s);
 		BoidType b = s.boid[0];
 		AudioSource voice = b.boidTransform.GetChild(b.boidTransform.childCount - 1).GetComponent<AudioSource>();
 		b.mentalState = MentalState.targeting;
-		lip.OpenSound();
-		Assert.True(voice.clip == lip.attackSound && voice.isPlaying);
+		b.closestTargetPosition = lip.jawBone.position + new Vector3(0, 0, 3);
+		F();
+		Assert.True(lip.mouthStatus == MouthStatus.opening && voice.clip == lip.attackSound && voice.isPlaying);
 		Assert.InRange(voice.pitch, 1, 1.2f);
 		b.mentalState = MentalState.fleeing;
-		lip.OpenSound();
-		Assert.Same(lip.attackSound, voice.clip);
 		Scene.Run(1.1f);
-		lip.OpenSound();
-		Assert.Same(lip.idleSound, voice.clip);
+		Assert.True(voice.clip == lip.idleSound && voice.isPlaying);
 		Assert.InRange(voice.pitch, 1.5f, 1.8f);
 	}
 
@@ -447,9 +447,12 @@ public class ComponentTests
 	[Fact]
 	public void MarkersShowAndHideWithSounds()
 	{
-		TargetManagerGUI gui = Markers(Vector3.zero, out GUITexture[] marks);
+		Vector3 at = new Vector3(10, 5, 0);
+		TargetManagerGUI gui = Markers(at, out GUITexture[] marks);
 		AudioSource a = gui.audioSource;
 		Vector3[] shown = marks.Select(m => m.transform.position).ToArray();
+		F();
+		Assert.All(marks, m => Assert.InRange((m.transform.position - at).magnitude, 0.5f, 2));
 		Scene.Run(1);
 		for (int i = 0; i < 3; i++)
 			Near(shown[i], marks[i].transform.position);
@@ -461,7 +464,7 @@ public class ComponentTests
 		Scene.Run(1);
 		Assert.Equal(1, gui.guiAlpha, 2);
 		for (int i = 0; i < 3; i++)
-			Near(shown[i] + (shown[i] - Vector3.up * 2 / 3) * 1.5f, marks[i].transform.position);
+			Near(shown[i] + (shown[i] - at - Vector3.up * 2 / 3) * 1.5f, marks[i].transform.position);
 		Assert.All(marks, m => Assert.Equal(0, m.color.a, 2));
 		gui.Show();
 		Assert.Same(gui.audioClip[0], a.clip);

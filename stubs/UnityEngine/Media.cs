@@ -138,7 +138,8 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { bools[name] = value; }
 		public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
 
-		public void Play(string stateName) { stateHash = StringToHash(stateName); }
+		// Plays on the base layer, whose states Unity hashes by full path ("Base Layer.<state>").
+		public void Play(string stateName) { stateHash = StringToHash("Base Layer." + stateName); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { nameHash = stateHash }; }
 
