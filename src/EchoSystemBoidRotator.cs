@@ -13,6 +13,8 @@ public class EchoSystemBoidRotator : MonoBehaviour
 
     public float noiseFrequency = 1;
     public Vector3 rotationOffset;
+    // The boid each default rotation was taken from, by index.
+    Transform[] boidTransforms = new Transform[0];
 
     // Use this for initialization
     public void Start()
@@ -21,16 +23,32 @@ public class EchoSystemBoidRotator : MonoBehaviour
         boidSystem = (BoidSystem)transform.GetComponent(typeof(BoidSystem));
         if (boidSystem == null)
             Debug.Log("Error: boisystem script not found.");
-        shakeRotation = new Vector3[boidSystem.boid.Count];
-        defaultRotation = new Vector3[boidSystem.boid.Count];
-        for (int i = 0; i < boidSystem.boid.Count; i++)
+        UpdateRotations();
+    }
+
+    // Keeps one default rotation for each boid now in the list, in its order: a boid keeps its
+    // own, a boid added since has its rest rotation taken, and a removed boid's is dropped.
+    public void UpdateRotations()
+    {
+        int count = boidSystem.boid.Count;
+        bool same = boidTransforms.Length == count;
+        for (int i = 0; same && i < count; i++)
+            same = boidTransforms[i] == boidSystem.boid[i].boidTransform;
+        if (same)
+            return;
+        Transform[] transforms = new Transform[count];
+        Vector3[] rotations = new Vector3[count];
+        shakeRotation = new Vector3[count];
+        for (int i = 0; i < count; i++)
         {
-            shakeRotation[i] = new Vector3(0, 0, 0);
-            defaultRotation[i] = new Vector3(0, 0, 0);
+            transforms[i] = boidSystem.boid[i].boidTransform;
+            int old = Array.IndexOf(boidTransforms, transforms[i]);
             // Each boid's first child is the rotated mesh; the boid transform itself is left to
             // the flock.
-            defaultRotation[i] = boidSystem.boid[i].boidTransform.GetChild(0).localRotation.eulerAngles;
+            rotations[i] = old >= 0 ? defaultRotation[old] : transforms[i].GetChild(0).localRotation.eulerAngles;
         }
+        boidTransforms = transforms;
+        defaultRotation = rotations;
     }
     public float correctangle(float ang)
     {
@@ -48,6 +66,7 @@ public class EchoSystemBoidRotator : MonoBehaviour
     // Update is called once per frame
     public void FixedUpdate()
     {
+        UpdateRotations();
         for (int i = 0; i < boidSystem.boid.Count; i++)
         {
             // Adding the index shifts each boid along the noise curve so neighbours wobble out of

@@ -21,21 +21,45 @@ public class EchoSystemHeadController : MonoBehaviour
     public float headTurnEffectCoefficient = 0.1f;
     public float headLimitX = 80.0f;
     public float headLimitY = 50.0f;
+    // The boid each BoidHeads entry was made for, by index.
+    private Transform[] boidTransforms = new Transform[0];
 
     public virtual void Start()
     {
         boidSystem = (BoidSystem)transform.GetComponent(typeof(BoidSystem));
         if (boidSystem == null)
             Debug.Log("Error: boisystem script not found.");
-        // The array is sized from boid.Count once, so boids added later get no head entry and
-        // Update indexes only up to this length.
-        boidFishArray = new BoidHeads[boidSystem.boid.Count];
         Debug.Log("TYPE: " + boidSystem.selfTag);
-        for (int i = 0; i < boidFishArray.Length; i++)
+        UpdateBoidFishArray();
+    }
+
+    /// <summary>
+    /// Keeps one BoidHeads entry for each boid now in the list, in its order. A boid keeps its
+    /// entry; a boid added since gets a new one from its head at rest, and the entry of a removed
+    /// boid is dropped.
+    /// </summary>
+    public virtual void UpdateBoidFishArray()
+    {
+        int count = boidSystem.boid.Count;
+        bool same = boidTransforms.Length == count;
+        for (int i = 0; same && i < count; i++)
+            same = boidTransforms[i] == boidSystem.boid[i].boidTransform;
+        if (same)
+            return;
+        Transform[] transforms = new Transform[count];
+        BoidHeads[] heads = new BoidHeads[count];
+        for (int i = 0; i < count; i++)
         {
             BoidType boid = boidSystem.boid[i];
-            boidFishArray[i] = new BoidHeads();
-            BoidHeads boidFish = boidFishArray[i];
+            transforms[i] = boid.boidTransform;
+            int old = Array.IndexOf(boidTransforms, boid.boidTransform);
+            if (old >= 0)
+            {
+                heads[i] = boidFishArray[old];
+                continue;
+            }
+            heads[i] = new BoidHeads();
+            BoidHeads boidFish = heads[i];
             // With an empty bone name the head transform stays unset, and headTrack and Update
             // then read it every frame.
             if (headBoneName != string.Empty)
@@ -45,6 +69,8 @@ public class EchoSystemHeadController : MonoBehaviour
                 Debug.Log("head" + boidFish.headTransform.localRotation);
             }
         }
+        boidTransforms = transforms;
+        boidFishArray = heads;
     }
 
     /// <summary>
@@ -106,6 +132,7 @@ public class EchoSystemHeadController : MonoBehaviour
 
     public virtual void Update()
     {
+        UpdateBoidFishArray();
         for (int i = 0; i < boidFishArray.Length; i++)
         {
             BoidType boid = boidSystem.boid[i];
@@ -140,6 +167,13 @@ public class EchoSystemHeadController : MonoBehaviour
             finalRotation *= headRotY;
             boidFish.headTransform.localRotation = finalRotation;
         }
+    }
+
+    public virtual void LateUpdate()
+    {
+        // Births and removals run as coroutines after Update, so a newborn gets its entry here,
+        // from its head at rest, before any Update turns it.
+        UpdateBoidFishArray();
     }
 
     public virtual void Main()

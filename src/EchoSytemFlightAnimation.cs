@@ -37,18 +37,44 @@ public class EchoSytemFligtAnimation : MonoBehaviour
     public AudioClip walkSound;
     public float walkSoundPhaseShift = 0;
     public float walkSoundVolume = 1.0f;
+    // The boid each BoidFlightAnim was made for, by index.
+    private Transform[] boidTransforms = new Transform[0];
 
     public virtual void Start()
     {
         boidSystem = (BoidSystem)transform.GetComponent(typeof(BoidSystem));
         if (boidSystem == null)
             Debug.Log("Error: boisystem script not found.");
-        boidAnimArray = new BoidFlightAnim[boidSystem.boid.Count];
-        for (int i = 0; i < boidAnimArray.Length; i++)
+        UpdateBoidAnimArray();
+    }
+
+    /// <summary>
+    /// Keeps one BoidFlightAnim for each boid now in the list, in its order. A boid keeps its
+    /// entry and AudioSource; a boid added since gets a new one, and the entry of a removed boid
+    /// is dropped.
+    /// </summary>
+    public virtual void UpdateBoidAnimArray()
+    {
+        int count = boidSystem.boid.Count;
+        bool same = boidTransforms.Length == count;
+        for (int i = 0; same && i < count; i++)
+            same = boidTransforms[i] == boidSystem.boid[i].boidTransform;
+        if (same)
+            return;
+        Transform[] transforms = new Transform[count];
+        BoidFlightAnim[] anims = new BoidFlightAnim[count];
+        for (int i = 0; i < count; i++)
         {
             BoidType boid = boidSystem.boid[i];
-            boidAnimArray[i] = new BoidFlightAnim();
-            BoidFlightAnim boidAnimFlight = boidAnimArray[i];
+            transforms[i] = boid.boidTransform;
+            int old = Array.IndexOf(boidTransforms, boid.boidTransform);
+            if (old >= 0)
+            {
+                anims[i] = boidAnimArray[old];
+                continue;
+            }
+            anims[i] = new BoidFlightAnim();
+            BoidFlightAnim boidAnimFlight = anims[i];
             if (soundSystem)
             {
                 // Each boid gets its own AudioSource so wing sounds come from its position.
@@ -79,6 +105,8 @@ public class EchoSytemFligtAnimation : MonoBehaviour
                 boidAnimFlight.idleAnim.wrapMode = WrapMode.Loop;
             }
         }
+        boidTransforms = transforms;
+        boidAnimArray = anims;
     }
 
     /// <summary>
@@ -138,6 +166,7 @@ public class EchoSytemFligtAnimation : MonoBehaviour
 
     public virtual void LateUpdate()
     {
+        UpdateBoidAnimArray();
         for (int i = 0; i < boidAnimArray.Length; i++)
             Animate(i);
     }

@@ -52,6 +52,9 @@ public class ProceduralFishAnimator : MonoBehaviour
 
 	public bool velocityDependedOssilation = true;
 
+	// The boid each BoidFish was made for, by index.
+	private Transform[] boidTransforms = new Transform[0];
+
 	public virtual void Start()
 	{
 		boidSystem = (BoidSystem)((Component)((Component)this).transform).GetComponent( typeof(BoidSystem) );
@@ -59,14 +62,40 @@ public class ProceduralFishAnimator : MonoBehaviour
 		{
 			Debug.Log( "Error: boisystem script not found." );
 		}
-		// One BoidFish is made per boid that exists at Start. If boidSystem is null this line
-		// still throws after the log.
-		boidFishArray = new BoidFish[boidSystem.boid.Count];
-		for ( int i = 0; i < Extensions.get_length( (System.Array)boidFishArray ); i++ )
+		UpdateBoidFishArray();
+	}
+
+	/// <summary>
+	/// Keeps one BoidFish for each boid now in the list, in its order. A boid keeps its entry and
+	/// so its rest rotations; a boid added since (born, or added after Start) gets a new entry
+	/// from its bones at rest, and the entry of a removed boid is dropped.
+	/// </summary>
+	public virtual void UpdateBoidFishArray()
+	{
+		int count = boidSystem.boid.Count;
+		bool same = boidTransforms.Length == count;
+		for ( int i = 0; same && i < count; i++ )
+		{
+			same = boidTransforms[i] == boidSystem.boid[i].boidTransform;
+		}
+		if ( same )
+		{
+			return;
+		}
+		Transform[] transforms = new Transform[count];
+		BoidFish[] fishes = new BoidFish[count];
+		for ( int i = 0; i < count; i++ )
 		{
 			BoidType boid = boidSystem.boid[i];
-			boidFishArray[i] = new BoidFish();
-			BoidFish fish = boidFishArray[i];
+			transforms[i] = boid.boidTransform;
+			int old = System.Array.IndexOf( boidTransforms, boid.boidTransform );
+			if ( old >= 0 )
+			{
+				fishes[i] = boidFishArray[old];
+				continue;
+			}
+			fishes[i] = new BoidFish();
+			BoidFish fish = fishes[i];
 			// An empty bone name skips that bone. The tail bone is used unconditionally in
 			// animate, so it must be found.
 			if ( mainBoneName != string.Empty )
@@ -85,6 +114,8 @@ public class ProceduralFishAnimator : MonoBehaviour
 				fish.tailBoneDefaultRotation = fish.tailBone.localRotation;
 			}
 		}
+		boidTransforms = transforms;
+		boidFishArray = fishes;
 	}
 	
 	public virtual float correctangle( float ang )
@@ -146,10 +177,18 @@ public class ProceduralFishAnimator : MonoBehaviour
 
 	public virtual void Update()
 	{
+		UpdateBoidFishArray();
 		for ( int i = 0; i < Extensions.get_length( (System.Array)boidFishArray ); i++ )
 		{
 			animate( i );
 		}
+	}
+
+	public virtual void LateUpdate()
+	{
+		// Births and removals run as coroutines after Update, so a newborn gets its entry here,
+		// from its bones at rest, before any Update turns them.
+		UpdateBoidFishArray();
 	}
 
 	public virtual void Main()

@@ -226,6 +226,55 @@ public class AnimationTests
 	}
 
 	[Fact]
+	public void NewbornsAreAnimatedAndRemovedBoidsLeaveNoEntry()
+	{
+		BoidSystem system = School("fish", swimming, 0);
+		GameObject prefab = Scene.Creature("fish", new Vector3(0, 10, 0));
+		prefab.SetActive(false);
+		system.boidGameObjects = new[] { prefab };
+		system.instanceCount = 2;
+		system.durationRangeWander = new Vector2(100, 100);
+		system.birthSystem = true;
+		system.birthTimeMin = system.birthTimeMax = 0.5f;
+		system.maxBoidCount = 4;
+		system.minLifeTime = system.maxLifeTime = 1;
+		system.decomposeTime = 0.2f;
+		var animator = system.gameObject.AddComponent<ProceduralFishAnimator>();
+		var heads = system.gameObject.AddComponent<EchoSystemHeadController>();
+		Frame();
+		BoidType[] first = system.boid.ToArray();
+		// The two newborns live on alone once the first two are removed.
+		system.minLifeTime = system.maxLifeTime = 100;
+		Scene.Run(0.7f);
+		system.birthSystem = false;
+		Scene.Run(0.7f);
+		Assert.Empty(first.Intersect(system.boid));
+		Assert.Equal(2, system.boid.Count);
+		// Held still, each newborn keeps swimming in place and looks 45 degrees to its right.
+		system.active = false;
+		foreach (BoidType b in system.boid)
+			b.wanderTargetPos = b.pos + b.boidTransform.TransformDirection(new Vector3(5, 0, 5));
+		float[] least = new float[system.boid.Count], most = new float[system.boid.Count], head = new float[system.boid.Count];
+		for (int frame = 0; frame < 20; frame++)
+		{
+			Frame();
+			for (int i = 0; i < system.boid.Count; i++)
+			{
+				Transform boid = system.boid[i].boidTransform;
+				BoidFish fish = animator.boidFishArray[i];
+				Assert.True(fish.tailBone.IsChildOf(boid) && heads.boidFishArray[i].headTransform.IsChildOf(boid));
+				Assert.Equal(0, Turned(fish.tailBoneDefaultRotation) + Turned(heads.boidFishArray[i].headBoneDefaultRotation), 3);
+				Assert.InRange(Yaw(fish.tailBone), -10, 10);
+				least[i] = Mathf.Min(least[i], Yaw(fish.tailBone));
+				most[i] = Mathf.Max(most[i], Yaw(fish.tailBone));
+				head[i] = Mathf.Max(head[i], Turned(fish.headBone.localRotation));
+			}
+		}
+		Assert.All(most.Zip(least, (a, b) => a - b), swing => Assert.True(swing > 2));
+		Assert.All(head, turn => Assert.True(turn > 30));
+	}
+
+	[Fact]
 	public void RotatorShakesEachBoidsFirstChild()
 	{
 		BoidSystem system = School("fish", swimming, 2);
