@@ -369,7 +369,8 @@ public class BoidSystem : MonoBehaviour
 			boid.birthDuration = UnityEngine.Random.Range(birthTimeMin, birthTimeMax);
 			boid.birthTimer = 0f;
 			// livingBoidCount is raised at once so several births in one frame count against
-			// maxBoidCount; Update recounts it from the list each frame anyway.
+			// maxBoidCount; Update recounts it from the list each frame, and InstatiateBoidObject
+			// counts the child when it adds it, so children placed in the same frame do too.
 			livingBoidCount++;
 			yield return null;
 			// The child appears one frame later at a random point on a sphere of radius
@@ -399,12 +400,14 @@ public class BoidSystem : MonoBehaviour
 			gameObject.SetActive(true);
 			gameObject.transform.parent = base.transform;
 			AddBoid(gameObject);
+			livingBoidCount++;
 		}
 	}
 
 	public virtual void AddBoid(GameObject go)
 	{
 		BoidType boidType = new BoidType();
+		boidType.navPath = new UnityEngine.AI.NavMeshPath();
 		boidType.name = CreateNewName() + autonameSuffix;
 		// variation lies in [-sizeVariation, sizeVariation]; with sizeVariation 0.2 a boid can be
 		// 0.8 to 1.2 times the prefab size.

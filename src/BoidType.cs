@@ -1038,7 +1038,7 @@ public class BoidType
 			if (!useAstar) {
 				_targetPos = PlacePointOnTerrain(_targetPos);
 				// The area index is masked to 0..31 so the shift stays a valid single bit. navPath
-				// must already be allocated.
+				// is made in BoidSystem.AddBoid.
 				UnityEngine.AI.NavMesh.CalculatePath(pos, _targetPos, 1 << (UnityEngine.AI.NavMesh.GetAreaFromName(navMeshAreaName) & 31), navPath);
 				aStarPath = new UnityScript.Lang.Array(navPath.corners);
 			}

@@ -197,6 +197,27 @@ public class BoidSystemTests
 	}
 
 	[Fact]
+	public void BirthsAFrameApartHoldTheCap()
+	{
+		BoidSystem fish = Fish(Cube(), new Vector3(-6, 10, 0), new Vector3(-2, 10, 0), new Vector3(2, 10, 0), new Vector3(6, 10, 0));
+		GameObject prefab = Scene.Creature("fish", new Vector3(0, 10, 0));
+		prefab.SetActive(false);
+		fish.boidGameObjects = new[] { prefab };
+		fish.birthSystem = true;
+		fish.birthTimeMin = fish.birthTimeMax = 1;
+		fish.maxBoidCount = 7;
+		Host.Frame(0.02f);
+		for (int i = 0; i < 4; i++)
+			fish.boid[i].birthTimer = fish.boid[i].birthDuration - (i < 2 ? 0.01f : 0.03f);
+		for (int frame = 0; frame < 5; frame++)
+		{
+			Host.Frame(0.02f);
+			Assert.InRange(fish.boid.Count(b => b.alive), 4, 7);
+		}
+		Assert.Equal(7, fish.boid.Count(b => b.alive));
+	}
+
+	[Fact]
 	public void WalkersWithoutARigidbodyDieOfAgeAndAreRemoved()
 	{
 		Scene.Ground();

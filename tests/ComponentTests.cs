@@ -433,6 +433,20 @@ public class ComponentTests
 		Assert.Empty(Host.LastGui);
 	}
 
+	[Fact]
+	public void NavMeshBoidFollowsItsPathAndTheOverlayCountsItsPoints()
+	{
+		EchoSystemDebugger dbg = Debugger(out BoidSystem fish, out _, out _);
+		fish.useNavMesh = true;
+		Scene.Run(1.1f);
+		BoidType b = dbg.activeBoid;
+		b.mentalTimer = 0;
+		Vector3 goal = b.pos + new Vector3(10, 0, 0);
+		Assert.True(Vector3.Dot(b.PathFollow(goal, 1, MentalState.targeting), goal - b.pos) > 0);
+		Key("o");
+		Assert.Contains(Host.LastGui, d => d.kind == "Label" && d.text.Contains("navPoints 2"));
+	}
+
 	static TargetManagerGUI Markers(Vector3 at, out GUITexture[] marks)
 	{
 		marks = new[] { Vector3.left * 2, Vector3.right * 2, Vector3.up * 2 }.Select(p => Scene.Object("Mark", at + p).AddComponent<GUITexture>()).ToArray();
