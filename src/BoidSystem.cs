@@ -520,7 +520,9 @@ public class BoidSystem : MonoBehaviour
 	public virtual void Init()
 	{
 		// These four repeat every 0.1 s from the first frame, so neighbour, predator and target
-		// data can be up to 0.1 s old during FixedUpdate.
+		// data can be up to 0.1 s old during FixedUpdate. Those of an earlier Init are cancelled
+		// first, so calling Play again does not repeat them twice.
+		CancelInvoke();
 		InvokeRepeating("FindClosestPredatorCoroutine", 0f, 0.1f);
 		InvokeRepeating("CalculateFlockingCoroutine", 0f, 0.1f);
 		InvokeRepeating("FindClosestTargetCoroutine", 0f, 0.1f);
@@ -548,8 +550,8 @@ public class BoidSystem : MonoBehaviour
 		// The list is rebuilt here, so calling Play again drops the BoidType entries of earlier
 		// boids while their GameObjects stay in the scene.
 		boid = new System.Collections.Generic.List<BoidType>();
-		// Predators are stored in a fixed array of 150; AddPredators writes past it if the tagged
-		// predators together exceed that count.
+		// Predators are stored in an array of 150; AddPredators grows it when the tagged predators
+		// together exceed that count.
 		predatorTransform = new Transform[150];
 		foreach (GameObject go in selfObjects)
 		{
@@ -572,6 +574,8 @@ public class BoidSystem : MonoBehaviour
 		for (int i = 0; i < predatorTypeCount; i++)
 		{
 			GameObject[] predators = GameObject.FindGameObjectsWithTag(predatorTags[i]);
+			if (predatorCount + predators.Length > predatorTransform.Length)
+				System.Array.Resize(ref predatorTransform, predatorCount + predators.Length);
 			int index = predatorCount;
 			foreach (GameObject gameObject in predators)
 			{
@@ -850,9 +854,7 @@ public class BoidSystem : MonoBehaviour
 			}
 			current.seperationForce = seperation;
 			current.neighboorBoidCenter = ((centerCount != 0) ? (positionSum / (float)centerCount) : Vector3.zero);
-			// meanVelocity is one field for the whole system, so after the loop it holds only the
-			// last boid's neighbour average.
-			meanVelocity = ((alignmentCount != 0) ? (velocitySum / (float)alignmentCount) : Vector3.zero);
+			current.meanVelocity = ((alignmentCount != 0) ? (velocitySum / (float)alignmentCount) : Vector3.zero);
 		}
 	}
 
@@ -929,7 +931,7 @@ public class BoidSystem : MonoBehaviour
 	public virtual int TargetSort(TargetObject a, TargetObject b)
 	{
 		// Lower priority numbers sort first; within the same priority, nearer targets sort first.
-		return (a.priority >= b.priority) ? (int)(a.distance - b.distance) : (a.priority - b.priority);
+		return (a.priority == b.priority) ? (int)(a.distance - b.distance) : (a.priority - b.priority);
 	}
 
 	public virtual bool FindClosest(BoidType _boid, Transform[] targetTransform)
@@ -1297,7 +1299,7 @@ public class BoidSystem : MonoBehaviour
 			}
 			if (!(alignmentWeight <= 0f))
 			{
-				_boid.alignmentForce = alignmentWeight * _boid.Alignment(meanVelocity) / weightSum;
+				_boid.alignmentForce = alignmentWeight * _boid.Alignment(_boid.meanVelocity) / weightSum;
 			}
 			// seperationForce holds the raw sum from CalculateFlockingCoroutine; only its weighted
 			// share is steered by, so the sum stays as refreshed.

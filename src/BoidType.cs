@@ -62,6 +62,7 @@ public class BoidType
 	public bool mainTargetExists = false;//flag to determine if there exist a main target
 	public Vector3 closestBoidPosition = Vector3.zero;
 	public Vector3 neighboorBoidCenter = Vector3.zero;
+	public Vector3 meanVelocity = Vector3.zero;//mean velocity of the neighbours within alignmentRadius
 
 	public Vector3 closestObstaclePosition = Vector3.zero;
 	public Vector3 closestPredatorPosition = Vector3.zero;
@@ -673,8 +674,8 @@ public class BoidType
 				
 			}
 
-			if (randomPoint != outOfNavPathPoint)
-				fleeVel = randomPoint - pos;
+			// With no point found on the NavMesh the boid runs straight away from the threat.
+			fleeVel = randomPoint != outOfNavPathPoint ? randomPoint - pos : -fleeVel;
 
 			if (animalType == AnimalType.walking) {
 				fleeVel.y = 0;
@@ -980,9 +981,8 @@ public class BoidType
 		Vector3 p1pos = futurePos - p1;
 		p1p2.Normalize();
 
-		// DotProduct normalises both inputs, so this is a cosine in [-1, 1], not a distance; the
-		// projected point stays within one unit of p1.
-		float p1_to_tn_distance = DotProduct(p1pos, p1p2);
+		// p1p2 is a unit vector, so the dot product is the distance from p1 to the projected point.
+		float p1_to_tn_distance = Vector3.Dot(p1pos, p1p2);
 
 		Vector3 tn = p1 + (p1p2 * p1_to_tn_distance);
 
@@ -1137,7 +1137,7 @@ public class BoidType
 				if (hit.transform == boidTransform || angleBetween < 10 || angleBetween > 170)
 					continue;
 				
-				Vector3 rayStart = centerPos + (boidTransform.TransformPoint(Vector3.right) - pos).normalized * (sideDistance - i * sideDistance / 2);
+				Vector3 rayStart = centerPos + (boidTransform.TransformPoint(Vector3.right) - pos).normalized * (sideDistance - i * sideDistance);
 				Vector3 rayDir = (boidTransform.TransformPoint(Vector3.right) - pos).normalized * (sideDistance - i * sideDistance);
 
 				dot = DotProduct2D(rayDir, hit.normal);

@@ -60,12 +60,14 @@ private Graph myGraph2 ;
 
 
 	/// <summary>
-	/// Runs one second after Start and resets the selection to the first boid of the first system.
+	/// Runs one second after Start and resets the selection to the first boid of the first system,
+	/// when it has one.
 	/// This overrides any pick made with the mouse or keys during that second.
 	/// </summary>
 	public virtual IEnumerator Init () {
 			yield return new WaitForSeconds (1);
-			activeBoid = echoSystemScripts [0].boid [0];
+			if (echoSystemScripts.Length > 0 && echoSystemScripts[0].boid.Count > 0)
+				activeBoid = echoSystemScripts [0].boid [0];
 	}
 
 
@@ -88,7 +90,7 @@ private Graph myGraph2 ;
 
 			 // The camera transform is cached for refreshCameras and for the overlay projection,
 			 // and its start position is kept so camera mode 0 can restore it.
-			 mainCamTransform = Camera.main.transform;
+			 if (Camera.main != null) mainCamTransform = Camera.main.transform;
 			if (mainCamTransform != null) mainCameraDefaultPosition = mainCamTransform.position;
 			if (echoSystemAvaible) setPathHistoryToActiveBoid (activeBoid, showPathHistory);
 		refreshCameras ();
@@ -164,7 +166,7 @@ public virtual void Update() {
 
 		// A 0.5 radius sphere cast makes small moving boids easier to hit than a plain ray would.
 		// Only objects carrying a FishID change the selection.
-		if(Input.GetButtonDown ("Fire1")) {
+		if(Input.GetButtonDown ("Fire1") && Camera.main != null) {
 						
 										Ray aim = Camera.main.ScreenPointToRay(Input.mousePosition);
 						RaycastHit aimHit=new RaycastHit()  ;
@@ -173,7 +175,12 @@ public virtual void Update() {
 
 								Transform clickedObj = aimHit.transform;
 								pickedFish = clickedObj.GetComponent(typeof(FishID)) as FishID;
-								if(pickedFish!=null) activeBoid = pickedFish.boid;
+								if(pickedFish!=null) {
+									setPathHistoryToActiveBoid (activeBoid, false);
+									activeBoid = pickedFish.boid;
+									refreshCameras ();
+									setPathHistoryToActiveBoid (activeBoid, showPathHistory);
+								}
 
 
 					}
@@ -349,13 +356,13 @@ public virtual void OnDrawGizmos () {
 
 	if (mainCamType == 1) {//defaultCam-----------------------------------
 		myCamera.enabled = true;
-		myCamera.target = activeBoid.boidTransform;
+		myCamera.target = activeBoid != null ? activeBoid.boidTransform : null;
 	}
 
 
 	if (mainCamType == 2) { //cloud cam-----------------------------------
 		myCamera2.enabled = true;
-		myCamera2.target = activeBoid.boidTransform;
+		myCamera2.target = activeBoid != null ? activeBoid.boidTransform : null;
 	}
 
 
@@ -553,8 +560,8 @@ public virtual float correctangle (float ang){
 	echoSystem = echoSystemScripts [activeEchoSystemNo];
 	
 	
-		// Assumes the new system has at least one boid, since this index is not guarded.
-		activeBoid = echoSystem.boid[0];
+		// A system with no boids leaves nothing selected.
+		activeBoid = echoSystem.boid.Count > 0 ? echoSystem.boid[0] : null;
 
 	
 	setPathHistoryToActiveBoid (activeBoid, showPathHistory);

@@ -28,7 +28,11 @@ public class EchoSystemHeadController : MonoBehaviour
     {
         boidSystem = (BoidSystem)transform.GetComponent(typeof(BoidSystem));
         if (boidSystem == null)
+        {
             Debug.Log("Error: boisystem script not found.");
+            enabled = false;
+            return;
+        }
         Debug.Log("TYPE: " + boidSystem.selfTag);
         UpdateBoidFishArray();
     }
@@ -60,8 +64,7 @@ public class EchoSystemHeadController : MonoBehaviour
             }
             heads[i] = new BoidHeads();
             BoidHeads boidFish = heads[i];
-            // With an empty bone name the head transform stays unset, and headTrack and Update
-            // then read it every frame.
+            // With an empty bone name the head transform stays unset, and Update skips that boid.
             if (headBoneName != string.Empty)
             {
                 boidFish.headTransform = BoneType.findBone(boid.boidTransform, headBoneName);
@@ -137,6 +140,8 @@ public class EchoSystemHeadController : MonoBehaviour
         {
             BoidType boid = boidSystem.boid[i];
             BoidHeads boidFish = boidFishArray[i];
+            if (boidFish.headTransform == null)
+                continue;
             // rotation velocity vector for the head
             Vector3 headRotVelocity = new Vector3();
             headRotVelocity += headTrack(i);

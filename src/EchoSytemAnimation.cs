@@ -192,7 +192,9 @@ public class EchoSytemAnimation : MonoBehaviour
         if (mechanim)
         {
             _animator.SetFloat(mechanimSpeedText, temp3);
-            _animator.SetFloat(mechanimTurnText, Mathf.Atan2(boid.realVelocity.x, boid.realVelocity.z));
+            // Turn is the heading of the movement relative to the body, 0 when moving straight ahead.
+            Vector3 localVelocity = boid.boidTransform.InverseTransformDirection(boid.realVelocity);
+            _animator.SetFloat(mechanimTurnText, Mathf.Atan2(localVelocity.x, localVelocity.z));
             _animator.SetBool(mechanimOnGroundText, boid.isGrounded);
             if (boid.mentalState == MentalState.targeting && temp2 < 0.1 && boid.arrived)
                 _animator.SetBool(mechanimAttackText, true);
@@ -265,15 +267,16 @@ public class EchoSytemAnimation : MonoBehaviour
                 {
                     // The run phase advances in proportion to ground speed, so the legs keep pace
                     // with the body.
-                    boidAnim.runAnim.normalizedTime = boidAnim.runAnim.normalizedTime + temp2 * runAnimCoefficient * Time.deltaTime;
-                    if (soundSystem)
+                    if (boidAnim.runAnim != null)
+                        boidAnim.runAnim.normalizedTime = boidAnim.runAnim.normalizedTime + temp2 * runAnimCoefficient * Time.deltaTime;
+                    if (soundSystem && boidAnim.runAnim != null)
                         WalkSound(boidAnim, boidAnim.runAnim.normalizedTime, Time.deltaTime);
                 }
                 else
                 {
                     if (boidAnim.walkAnim != null)
                         boidAnim.walkAnim.normalizedTime = boidAnim.walkAnim.normalizedTime + temp2 * walkAnimCoefficient * Time.deltaTime;
-                    if (soundSystem)
+                    if (soundSystem && boidAnim.walkAnim != null)
                         WalkSound(boidAnim, boidAnim.walkAnim.normalizedTime, Time.deltaTime);
                 }
             }

@@ -44,7 +44,11 @@ public class EchoSytemFligtAnimation : MonoBehaviour
     {
         boidSystem = (BoidSystem)transform.GetComponent(typeof(BoidSystem));
         if (boidSystem == null)
+        {
             Debug.Log("Error: boisystem script not found.");
+            enabled = false;
+            return;
+        }
         UpdateBoidAnimArray();
     }
 
@@ -159,9 +163,10 @@ public class EchoSytemFligtAnimation : MonoBehaviour
             if (Mathf.Abs(boid.deltaTurn) > turnThereshold)
                 boidAnim.flightAnim.normalizedTime = boidAnim.flightAnim.normalizedTime + turnCoefficient * Time.deltaTime;
         }
-        // Wrapping to 0 keeps normalizedTime within the 0..1 range WalkSound expects.
+        // Wrapping by one cycle keeps normalizedTime within the 0..1 range WalkSound expects, and
+        // keeps the overshoot.
         if (boidAnim.flightAnim.normalizedTime > 1)
-            boidAnim.flightAnim.normalizedTime = 0;
+            boidAnim.flightAnim.normalizedTime = boidAnim.flightAnim.normalizedTime - 1;
     }
 
     public virtual void LateUpdate()

@@ -135,6 +135,9 @@ public class FishSinusMovement : MonoBehaviour
 
 	public virtual void LateUpdate()
 	{
+		// A paused frame (deltaTime 0) leaves the pose and the smoothed values as they are.
+		if (Time.deltaTime == 0)
+			return;
 		Vector3 velocity = (rootBone.position - oldPosition) / Time.deltaTime;
 		velocity = rootBone.InverseTransformDirection(velocity);
 		float spd = velocity.magnitude;
@@ -163,11 +166,11 @@ public class FishSinusMovement : MonoBehaviour
 		for (int i = 0; i < _bones.Length; i++)
 		{
 			FishBone bone = _bones[i];
-			float _distance = bone.distance / totalLength;
+			float _distance = totalLength > 0 ? bone.distance / totalLength : 0;
 
 			// Method select ----------------------------------------------
 			if (meth)
-				_distance = ((float)i + 0f) / (float)(_bones.Length - 1);
+				_distance = _bones.Length > 1 ? ((float)i + 0f) / (float)(_bones.Length - 1) : 0;
 			//-------------------------------------------------------------
 
 			float ampCoeff = (amplitude + distanceAmplitude * _distance) * Mathf.Clamp(speed + idleSwimming, 0.0f, 1);

@@ -60,6 +60,9 @@ public class Flapper : MonoBehaviour
 
 	public virtual void LateUpdate()
 	{
+		// A paused frame (deltaTime 0) leaves the fins and the smoothed values as they are.
+		if (Time.deltaTime == 0)
+			return;
 		float rotY = transform.rotation.eulerAngles.y;
 		// Yaw rate in degrees per second, smoothed below so single frame spikes do not trigger a
 		// flap.

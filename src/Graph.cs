@@ -36,11 +36,10 @@ public class Graph
 		int dx = x1 - x0;
 		int stepx; int stepy;
 
-		// Clamping to width and height still allows one pixel past the last index.
-		x0 = Mathf.Clamp(x0, 0, tex.width);
-		x1 = Mathf.Clamp(x1, 0, tex.width);
-		y0 = Mathf.Clamp(y0, 0, tex.height);
-		y1 = Mathf.Clamp(y1, 0, tex.height);
+		x0 = Mathf.Clamp(x0, 0, tex.width - 1);
+		x1 = Mathf.Clamp(x1, 0, tex.width - 1);
+		y0 = Mathf.Clamp(y0, 0, tex.height - 1);
+		y1 = Mathf.Clamp(y1, 0, tex.height - 1);
 
 		if (dy < 0)
 		{
@@ -113,11 +112,12 @@ public class Graph
 			x2[count] = val2;
 			count++;
 
-			// When the buffer fills, writing starts again at slot 1 with a fresh blank texture, so
-			// slot 0 keeps an old value.
+			// When the buffer fills, writing starts again at slot 0 with a fresh blank texture, and
+			// the old texture is released.
 			if (count > size - 1)
 			{
-				count = 1;
+				count = 0;
+				UnityEngine.Object.Destroy(bgImage);
 				bgImage = new Texture2D(textureSizeX, textureSizeY, TextureFormat.ARGB32, false);
 			}
 			bgImage.Apply(false);
@@ -164,8 +164,8 @@ public class Graph
 
 	public virtual void findminmax()
 	{
-		// Extremes only grow from their current values and ignore the last stored sample.
-		for (int i = 0; i < count - 1; i++)
+		// Extremes only grow from their current values.
+		for (int i = 0; i < count; i++)
 		{
 			if (x1[i] >= maxy)
 				maxy = x1[i];
@@ -189,7 +189,7 @@ public class Graph
 		float _y = bgImage.height / sizey;
 		float offset = 0;
 
-		for (int i = 0; i < count - 2; i++)
+		for (int i = 0; i < count - 1; i++)
 		{
 			Line(bgImage, (int)(i * _x), (int)(offset + x1[i] * _y), (int)((i + 1) * _x), (int)(offset + x1[i + 1] * _y), new Color(1, 0, 0, 1));
 			Line(bgImage, (int)(i * _x), (int)(offset + x2[i] * _y), (int)((i + 1) * _x), (int)(offset + x2[i + 1] * _y), new Color(0, 1, 0, 1));

@@ -61,6 +61,8 @@ public class ProceduralFishAnimator : MonoBehaviour
 		if ( boidSystem  ==  (null) )
 		{
 			Debug.Log( "Error: boisystem script not found." );
+			enabled = false;
+			return;
 		}
 		UpdateBoidFishArray();
 	}
@@ -96,8 +98,7 @@ public class ProceduralFishAnimator : MonoBehaviour
 			}
 			fishes[i] = new BoidFish();
 			BoidFish fish = fishes[i];
-			// An empty bone name skips that bone. The tail bone is used unconditionally in
-			// animate, so it must be found.
+			// An empty bone name skips that bone.
 			if ( mainBoneName != string.Empty )
 			{
 				fish.mainBone = BoneType.findBone( boid.boidTransform, mainBoneName );
@@ -164,7 +165,10 @@ public class ProceduralFishAnimator : MonoBehaviour
 		// The velocity term is multiplied by 0, so the amplitude is always amp.
 		float osc = Mathf.Sin( fish.freqTimer ) * amp * ( 0f * boid.vel.magnitude + 1f );
 		triQuat = triQuat * Quaternion.Euler( ossilationAxis * osc );
-		fish.tailBone.localRotation = triQuat;
+		if ( fish.tailBone  !=  (null) )
+		{
+			fish.tailBone.localRotation = triQuat;
+		}
 		Quaternion headQuat = fish.headBoneDefaultRotation;
 		// The head swings in phase with the tail, scaled by the bend factor. With the defaults
 		// that is at most 6 degrees when the tail swings 10.

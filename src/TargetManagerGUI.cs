@@ -11,7 +11,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 	private UnityEngine.Vector3[] targetHidingPositions;
 	private UnityEngine.Vector3[] targetVelocity;
 	private UnityEngine.Color[] targetDefaultColors;
-	private float colorVelocity = (float) 0;
+	private float[] colorVelocity;
 	public TargetState targetState = TargetState.show;
 	private TargetState lastTargetState = TargetState.show;
 	public float guiAlpha = (float) 0;
@@ -31,6 +31,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		targetVelocity = new UnityEngine.Vector3[targetTransform.Length];
 		targetCurrentPositions = new UnityEngine.Vector3[targetTransform.Length];
 		targetDefaultColors = new UnityEngine.Color[targetTransform.Length];
+		colorVelocity = new float[targetTransform.Length];
 		for (int i = (int) 0; i < targetTransform.Length; i++)
 		{
 			// Stored relative to this object so the layout follows it when it moves.
@@ -108,9 +109,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 				alpha = (float) 0;
 			}
 			targetTransform[i].transform.position = UnityEngine.Vector3.SmoothDamp(targetTransform[i].transform.position, targetPosition, ref targetVelocity[i], 0.1F);
-			// One colorVelocity is shared by all markers, so each marker's damping disturbs the
-			// next within a frame.
-			float newAlpha = UnityEngine.Mathf.SmoothDamp(targetTransform[i].color.a, alpha, ref colorVelocity, 0.1F);
+			float newAlpha = UnityEngine.Mathf.SmoothDamp(targetTransform[i].color.a, alpha, ref colorVelocity[i], 0.1F);
 			UnityEngine.Color updatedColorTemp;
 			updatedColorTemp = targetTransform[i].color;
 			updatedColorTemp.a = newAlpha;

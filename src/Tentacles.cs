@@ -21,7 +21,9 @@ public class Tentacles : UnityEngine.MonoBehaviour
 	}
 	public virtual void  Update()
 	{
-		// A zero deltaTime makes this velocity infinite or NaN.
+		// A paused frame (deltaTime 0) leaves the bones as they are.
+		if (UnityEngine.Time.deltaTime == 0)
+			return;
 		UnityEngine.Vector3 vel = (this.transform.position - lastPos) / UnityEngine.Time.deltaTime;
 		lastPos = this.transform.position;
 		// Noise advances by fixedDeltaTime, not frame time, at half speed when still and faster as

@@ -159,6 +159,8 @@ public class foodScript : MonoBehaviour
 
 				if (Physics.Raycast(ray, out hit))
 				{
+					// A spawn still waiting would move the placed food, so it is stopped.
+					StopAllCoroutines();
 					transform.position = hit.point;
 					GetComponent<Renderer>().enabled = true;
 					tag = defaultTag;

@@ -48,10 +48,11 @@ public class pathfinder : MonoBehaviour
 		(((Animation)((Component)this).GetComponent( typeof(Animation) ))).Blend( "Walk", 1f, 0.5f );
 		(((Animation)((Component)this).GetComponent( typeof(Animation) ))).SyncLayer( 1 );
 		// The walk animation speed follows the distance moved per second, halved. Moving 1 unit in
-		// a 0.02 s frame gives a speed of 25.
+		// a 0.02 s frame gives a speed of 25. A paused frame (deltaTime 0) keeps the last speed.
 		Vector3 curVel = lastPos - onPath;
 		lastPos = onPath;
-		(((Animation)((Component)this).GetComponent( typeof(Animation) )))["Walk"].speed = curVel.magnitude / UnityEngine.Time.deltaTime / 2f;
+		if ( UnityEngine.Time.deltaTime > 0 )
+			(((Animation)((Component)this).GetComponent( typeof(Animation) )))["Walk"].speed = curVel.magnitude / UnityEngine.Time.deltaTime / 2f;
 	}
 
 	public virtual void Main()

@@ -151,7 +151,8 @@ public class AnimationTests
 		float forward = Ground(boid) / boid.currentMaxSpeed;
 		Assert.InRange(forward, 0.5f, 1);
 		Assert.Equal(forward, animator.GetFloat("Forward"), 1e-5f);
-		Assert.Equal(Mathf.Atan2(boid.realVelocity.x, boid.realVelocity.z), animator.GetFloat("Turn"), 1e-5f);
+		Vector3 local = boid.boidTransform.InverseTransformDirection(boid.realVelocity);
+		Assert.Equal(Mathf.Atan2(local.x, local.z), animator.GetFloat("Turn"), 1e-5f);
 		Assert.Equal(forward * 0.5f, animator.speed, 1e-5f);
 		Assert.False(animator.GetBool("Eat") || animator.GetBool("Die"));
 		animator.Play("Idle");
@@ -189,12 +190,12 @@ public class AnimationTests
 			{
 				float expected = before[i] + 0.3f + (Mathf.Abs(system.boid[i].deltaTurn) > 25 ? 0.002f : 0);
 				wraps += expected > 1 ? 1 : 0;
-				Assert.Equal(expected > 1 ? 0 : expected, fly[i].normalizedTime, 1e-4f);
+				Assert.Equal(expected > 1 ? expected - 1 : expected, fly[i].normalizedTime, 1e-4f);
 			}
 		}
 		Assert.True(wraps >= 8);
 		system.active = false;
-		foreach ((float turn, float dive, float from, float to) in new[] { (30f, 0f, 0.1f, 0.402f), (-30f, 0f, 0.1f, 0.402f), (20f, 0f, 0.1f, 0.4f), (0f, 0f, 0.8f, 0f), (0f, 200f, 0.75f, 0.74f) })
+		foreach ((float turn, float dive, float from, float to) in new[] { (30f, 0f, 0.1f, 0.402f), (-30f, 0f, 0.1f, 0.402f), (20f, 0f, 0.1f, 0.4f), (0f, 0f, 0.8f, 0.1f), (0f, 200f, 0.75f, 0.74f) })
 		{
 			system.boid[0].deltaTurn = turn;
 			system.boid[0].vel = new Vector3(0, -dive, 0);
@@ -314,6 +315,10 @@ public class AnimationTests
 			Quaternion turn = Quaternion.Inverse(fish.transform.rotation) * sinus.bones[i].rotation;
 			Assert.Equal(amplitude * Mathf.Sin(Mathf.PI * (i / 3f - time)), Mathf.DeltaAngle(0, turn.eulerAngles.y), 0.01f);
 		}
+		// A paused frame leaves the wave as it is.
+		Host.Frame(0);
+		Frame();
+		Assert.False(float.IsNaN(sinus.rotationCoefficient) || float.IsNaN(sinus.bones[3].localRotation.y));
 	}
 
 	[Fact]
@@ -352,6 +357,9 @@ public class AnimationTests
 			float[] x = Enumerable.Range(0, 50).Select(f => sway[i, f]).ToArray();
 			Assert.True(x.Max() - x.Min() > 1 && x.Max() < 10.01f && x.Min() > -10.01f);
 		}
+		Host.Frame(0);
+		Frame();
+		Assert.False(float.IsNaN(bones[1].localRotation.x));
 	}
 
 	[Fact]
@@ -377,6 +385,9 @@ public class AnimationTests
 		turn(0, 30);
 		turn(-150, 10);
 		Assert.True(Turned(right.localRotation) > 5);
+		Host.Frame(0);
+		turn(0, 1);
+		Assert.False(float.IsNaN(flapper.speed) || float.IsNaN(right.localRotation.x));
 	}
 
 	// How far the first child turns while the root moves sideways, and is off its rest at the end.

@@ -117,14 +117,32 @@ public class BoidSystemTests
 	}
 
 	[Fact]
-	public void FlockWithOnlyCohesionDrawsTogether()
+	public void FlockWithOnlyCohesionDrawsTogetherAndEachAlignsWithItsOwnNeighbours()
 	{
-		BoidSystem flock = Kind("flock", Cube(), MovementType.rigidbody, AnimalType.swimming, new Vector3(0, 10, -2), new Vector3(0, 10, 2));
+		GameObject cube = Cube();
+		BoidSystem flock = Kind("flock", cube, MovementType.rigidbody, AnimalType.swimming, new Vector3(0, 10, -2), new Vector3(0, 10, 2));
 		flock.flockingSystem = true;
 		flock.centerCohesionWeight = 1;
 		flock.centerCohesionRadius = 3;
 		Scene.Run(0.75f);
 		Assert.True(Gap(flock.boid[0], flock.boid[1].pos) < 2);
+		// Two pairs far apart, each pair heading its own way.
+		BoidSystem school = Kind("school", cube, MovementType.rigidbody, AnimalType.swimming, new Vector3(-20, 10, 0), new Vector3(-20, 10, 2), new Vector3(20, 10, 0), new Vector3(20, 10, 2));
+		school.flockingSystem = true;
+		school.alignmentWeight = 1;
+		Host.Frame(0.02f);
+		school.active = false;
+		for (int i = 0; i < 4; i++)
+		{
+			school.boid[i].vel = i < 2 ? Vector3.right : Vector3.forward;
+			school.boid[i].mentalState = MentalState.flocking;
+		}
+		school.CalculateFlockingCoroutine();
+		for (int i = 0; i < 4; i++)
+		{
+			school.DoSteer(school.boid[i]);
+			Assert.True(Vector3.Angle(school.boid[i].vel, school.boid[i].alignmentForce) < 1);
+		}
 	}
 
 	[Theory]

@@ -65,6 +65,8 @@ public class ComponentTests
 	{
 		BoidSystem s = Fish();
 		s.gameObject.AddComponent<EchoSystemHeadController>().headForwardVector = Vector3.right;
+		// A second controller with no head bone name turns no heads.
+		s.gameObject.AddComponent<EchoSystemHeadController>().headBoneName = "";
 		var look = new[] { new Vector2(-45, 0), new Vector2(-45, 0), new Vector2(100, 0), new Vector2(-100, 0), new Vector2(30, 60), new Vector2(30, -60), new Vector2(30, 40), new Vector2(0, 0) };
 		for (int i = 0; i < look.Length; i++)
 			Scene.Creature("fish", new Vector3(i * 5, 5, 0));
@@ -290,6 +292,10 @@ public class ComponentTests
 		F();
 		Near(Vector3.zero, food.transform.position);
 		Assert.True(food.GetComponent<Renderer>().enabled && food.alive && food.tag == "food");
+		// The spawn that was waiting when the food was placed does not move it.
+		food.foodLife = 100;
+		Scene.Run(10);
+		Near(Vector3.zero, food.transform.position);
 	}
 
 	[Fact]
@@ -392,18 +398,20 @@ public class ComponentTests
 	public void DebuggerKeysCycleBoidsTrailAndCamera()
 	{
 		EchoSystemDebugger dbg = Debugger(out BoidSystem fish, out BoidSystem birds, out Camera cam);
+		Fish("eel");
 		dbg.mainCamType = 2;
 		Scene.Run(1.1f);
 		SmoothCameraOrbit orbit = cam.GetComponent<SmoothCameraOrbit>();
 		SmoothLookAt look = cam.GetComponent<SmoothLookAt>();
 		Assert.True(dbg.activeBoid == fish.boid[0] && Trail(fish.boid[0]) && look.enabled && !orbit.enabled && orbit.distance == 20);
-		foreach (var (key, boid) in new[] { ("up", fish.boid[1]), ("down", fish.boid[0]), ("down", fish.boid[2]), ("right", birds.boid[0]), ("", fish.boid[0]), ("left", birds.boid[0]) })
+		// The eel system has no boids, so selecting it selects none.
+		foreach (var (key, boid) in new[] { ("up", fish.boid[1]), ("down", fish.boid[0]), ("down", fish.boid[2]), ("right", birds.boid[0]), ("right", null), ("", fish.boid[0]), ("left", null), ("left", birds.boid[0]) })
 		{
 			if (key == "")
 				Host.ReleaseMouse(1);
 			Key(key);
-			Assert.True(dbg.activeBoid == boid && look.target == boid.boidTransform);
-			Assert.Equal(new[] { boid }, fish.boid.Concat(birds.boid).Where(Trail));
+			Assert.True(dbg.activeBoid == boid && look.target == boid?.boidTransform);
+			Assert.Equal(boid == null ? new BoidType[0] : new[] { boid }, fish.boid.Concat(birds.boid).Where(Trail));
 		}
 		dbg.mainCamType = 1;
 		Key("up");
@@ -499,7 +507,7 @@ public class ComponentTests
 		Assert.Equal(Color.green, g.bgImage.GetPixel(120, 192));
 		Assert.Equal(new Color(0, 0, 0, 0), g.bgImage.GetPixel(30, 100));
 		Host.Run(5, 0.02f);
-		Assert.Equal(1, g.count);
+		Assert.Equal(0, g.count);
 		Assert.Equal(new Color(0, 0, 0, 0), g.bgImage.GetPixel(30, 64));
 	}
 

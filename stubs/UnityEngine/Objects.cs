@@ -187,10 +187,14 @@ namespace UnityEngine
 			return coroutine;
 		}
 
+		public void StopAllCoroutines() { World.coroutines.RemoveAll(c => c.owner == this); }
+
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			World.invokes.Add(new World.Invoke { owner = this, method = methodName, next = Time.time + time, rate = repeatRate, frame = Time.frameCount });
 		}
+
+		public void CancelInvoke() { World.invokes.RemoveAll(i => i.owner == this); }
 	}
 
 	public class Transform : Component, IEnumerable
