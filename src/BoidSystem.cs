@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using Array = UnityScript.Lang.Array;
 
@@ -697,7 +696,7 @@ public class BoidSystem : MonoBehaviour
 		int neighbourCount = 0;
 		foreach (BoidType other in boid)
 		{
-			if (!RuntimeServices.EqualityOperator((object)other, (object)_boidNo) && !((other.pos - _boidNo.pos).sqrMagnitude >= alignmentRadius * alignmentRadius))
+			if (other != _boidNo && !((other.pos - _boidNo.pos).sqrMagnitude >= alignmentRadius * alignmentRadius))
 			{
 				meanVelocity += other.vel;
 				neighbourCount++;
@@ -716,7 +715,7 @@ public class BoidSystem : MonoBehaviour
 		int neighbourCount = 0;
 		foreach (BoidType other in boid)
 		{
-			if (RuntimeServices.EqualityOperator((object)other, (object)_boidNo))
+			if (other == _boidNo)
 			{
 				continue;
 			}
@@ -744,7 +743,7 @@ public class BoidSystem : MonoBehaviour
 		int visionDistanceSqr = _boidNo.visionDistance * _boidNo.visionDistance;
 		foreach (BoidType other in boid)
 		{
-			if (RuntimeServices.EqualityOperator((object)other, (object)_boidNo))
+			if (other == _boidNo)
 			{
 				continue;
 			}
@@ -816,7 +815,7 @@ public class BoidSystem : MonoBehaviour
 			{
 				Vector3 offset = current.pos - neighbour.pos;
 				float sqrMagnitude = offset.sqrMagnitude;
-				if (RuntimeServices.EqualityOperator((object)neighbour, (object)current))
+				if (neighbour == current)
 				{
 					continue;
 				}
@@ -941,7 +940,7 @@ public class BoidSystem : MonoBehaviour
 			return FindClosestNest(_boid, targetTransform);
 		}
 		int closestDistance = 1000000;
-		if (!RuntimeServices.EqualityOperator((object)targetTransform, (object)null))
+		if (targetTransform != null)
 		{
 			for (int i = 0; i < targetTransform.Length; i++)
 			{
@@ -966,7 +965,7 @@ public class BoidSystem : MonoBehaviour
 	{
 		int closestDistance = 1000000;
 		LandingPoint closestLandingPoint = null;
-		if (!RuntimeServices.EqualityOperator((object)targetTransform, (object)null))
+		if (targetTransform != null)
 		{
 			for (int i = 0; i < targetTransform.Length; i++)
 			{
@@ -1318,14 +1317,14 @@ public class BoidSystem : MonoBehaviour
 			_boid.wanderForce = _boid.Wander(wanderPeriod, wanderRadius, arriveRadius, newWanderTargetWhenArrive);
 			steer += _boid.wanderForce.normalized;
 		}
-		if (_boid.mentalState == MentalState.flirting && !RuntimeServices.EqualityOperator((object)_boid.closestNeighboorId, (object)null))
+		if (_boid.mentalState == MentalState.flirting && _boid.closestNeighboorId != null)
 		{
 			if (_boid.flirtType == FlirtType.neutral)
 			{
 				BoidType closestNeighboorId = _boid.closestNeighboorId;
 				// Pairing needs a neutral neighbour: the chaser becomes active and the neighbour
 				// passive, with the same duration.
-				if (!RuntimeServices.EqualityOperator((object)closestNeighboorId, (object)_boid) && closestNeighboorId.flirtType == FlirtType.neutral)
+				if (closestNeighboorId != _boid && closestNeighboorId.flirtType == FlirtType.neutral)
 				{
 					_boid.flirtType = FlirtType.active;
 					_boid.flirtingPartnerID = closestNeighboorId;

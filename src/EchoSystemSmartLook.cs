@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 // Boid Head 
@@ -159,9 +158,7 @@ public class EchoSystemSmartLook : MonoBehaviour
                         else 
                             if (_mentalState == (MentalState.flirting))
                             {
-                                // Uses the Boo runtime equality so the null check matches how the
-                                // partner field is compared.
-                                if (RuntimeServices.EqualityOperator(boid.flirtingPartnerID, null) == false)
+                                if (boid.flirtingPartnerID != null)
                                     boidHead.lookingMode = LookingMode.lookPartner;
                                 else
                                     boidHead.lookingMode = LookingMode.lookMovementDirection;

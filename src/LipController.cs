@@ -2,8 +2,6 @@ using UnityEngine;
 
 using System;
 using System.Collections;
-using Boo.Lang;
-using UnityScript.Lang;
 
 [Serializable]
 public class LipController : MonoBehaviour
@@ -158,7 +156,7 @@ public class LipController : MonoBehaviour
 		}
 		if ( debugLog )
 		{
-			Debug.Log( Boo.Lang.Runtime.RuntimeServices.op_Addition( "opening ", lipBoneBottom.timer ) );
+			Debug.Log( "opening " + lipBoneBottom.timer );
 		}
 		Animate();
 	}
@@ -173,7 +171,7 @@ public class LipController : MonoBehaviour
 		}
 		if ( debugLog )
 		{
-			Debug.Log( Boo.Lang.Runtime.RuntimeServices.op_Addition( "closing ", lipBoneBottom.timer ) );
+			Debug.Log( "closing " + lipBoneBottom.timer );
 		}
 		Animate();
 	}
@@ -192,7 +190,7 @@ public class LipController : MonoBehaviour
 		}
 		if ( debugLog )
 		{
-			Debug.Log( Boo.Lang.Runtime.RuntimeServices.op_Addition( "waiting ", waitTimer ) );
+			Debug.Log( "waiting " + waitTimer );
 		}
 	}
 

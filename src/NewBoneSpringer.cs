@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using System;
-using UnityScript.Lang;
 
 /// <summary>
 /// State of one spring particle that trails behind a bone tip.
@@ -55,7 +54,7 @@ public class NewBoneSpringer : MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		int arrayLen = Extensions.get_length( (System.Array)@object );
+		int arrayLen = @object.Length;
 		particle = new JiggleNode[arrayLen];
 		defaultRotation = new Vector3[arrayLen];
 		Reset();
@@ -63,7 +62,7 @@ public class NewBoneSpringer : MonoBehaviour
 
 	public virtual void Reset()
 	{
-		for ( int i = 1; i < Extensions.get_length( (System.Array)@object ); i++ )
+		for ( int i = 1; i < @object.Length; i++ )
 		{
 			particle[i] = new JiggleNode();
 			// The rest target is a point targetDistance along bboneAxis in the bone's space. With
@@ -100,7 +99,7 @@ public class NewBoneSpringer : MonoBehaviour
 
 	public virtual void FixedUpdate()
 	{
-		for ( int i = 1; i < Extensions.get_length( (System.Array)@object ) - 0; i++ )
+		for ( int i = 1; i < @object.Length - 0; i++ )
 		{
 			Vector3 boneWorld = @object[i].TransformDirection( new Vector3( bboneAxis.x * targetDistance, bboneAxis.y * targetDistance, bboneAxis.z * targetDistance ) );
 			Vector3 upV = @object[i].TransformDirection( upVec );
@@ -144,7 +143,7 @@ public class NewBoneSpringer : MonoBehaviour
 
 	public virtual void Display()
 	{
-		for ( int i = 1; i < Extensions.get_length( (System.Array)@object ) - 0; i++ )
+		for ( int i = 1; i < @object.Length - 0; i++ )
 		{
 			Vector3 bone = -( @object[i].position - @object[i - 1].position );
 			bone = bone / bone.magnitude * targetDistance;

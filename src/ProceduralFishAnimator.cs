@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using System;
-using Boo.Lang;
-using UnityScript.Lang;
 
 [Serializable]
 public class BoidFish
@@ -182,7 +180,7 @@ public class ProceduralFishAnimator : MonoBehaviour
 	public virtual void Update()
 	{
 		UpdateBoidFishArray();
-		for ( int i = 0; i < Extensions.get_length( (System.Array)boidFishArray ); i++ )
+		for ( int i = 0; i < boidFishArray.Length; i++ )
 		{
 			animate( i );
 		}

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using System;
-using UnityScript.Lang;
 
 [Serializable]
 public class ElasticNode
@@ -57,7 +56,7 @@ public class TailBoneNew
 	{
 		int i = 0;
 		Vector3 bone = default(Vector3);
-		for ( ; i < Extensions.get_length( (System.Array)@object ); i++ )
+		for ( ; i < @object.Length; i++ )
 		{
 			particle[i] = new ElasticNode();
 			Vector3 upV = default(Vector3);
@@ -77,7 +76,7 @@ public class TailBoneNew
 
 	public virtual void Move( float bank, Vector3 offSet )
 	{
-		for ( int i = 1; i < Extensions.get_length( (System.Array)@object ) - 0; i++ )
+		for ( int i = 1; i < @object.Length - 0; i++ )
 		{
 			Vector3 bendPlaneNormal = new Vector3( 1, 0, 0 );
 			Vector3 bone = -( @object[i].position - @object[i - 1].position );
@@ -110,7 +109,7 @@ public class TailBoneNew
 
 	public virtual void Display()
 	{
-		for ( int i = 1; i < Extensions.get_length( (System.Array)@object ) - 0; i++ )
+		for ( int i = 1; i < @object.Length - 0; i++ )
 		{
 			Vector3 bone = -( @object[i].position - @object[i - 1].position );
 			bone = bone / bone.magnitude * targetDistance;

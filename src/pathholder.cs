@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using System;
-using Boo.Lang;
-using UnityScript.Lang;
 
 [Serializable]
 public class PathHolder : MonoBehaviour
@@ -16,7 +14,7 @@ public class PathHolder : MonoBehaviour
 	public virtual void OnDrawGizmos()
 	{
 		// At least two waypoints are needed for iTween to draw a path.
-		if ( drawGizmos && Extensions.get_length( (System.Array)waypoints ) > 1 )
+		if ( drawGizmos && waypoints.Length > 1 )
 		{
 			iTween.DrawPath( waypoints, pathColor );
 		}

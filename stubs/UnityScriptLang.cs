@@ -1,5 +1,5 @@
 // Stand-in of the part of Unity's runtime library UnityScript.Lang that the project's scripts call:
-// the dynamic Array and the length extension of built-in arrays.
+// the dynamic Array.
 using System;
 using System.Collections;
 
@@ -36,10 +36,5 @@ namespace UnityScript.Lang
 		public System.Array ToBuiltin(Type type) { return items.ToArray(type); }
 
 		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
-	}
-
-	public static class Extensions
-	{
-		public static int get_length(System.Array a) { return a.Length; }
 	}
 }
