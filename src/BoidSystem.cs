@@ -656,7 +656,7 @@ public class BoidSystem : MonoBehaviour
 					float sqrMagnitude = (current.pos - targetObject._transform.position).sqrMagnitude;
 					// Distances are compared as squares to avoid square roots; the int cap of
 					// 1000000 limits finds to 1000 units even if visualRange is larger.
-					if (!(sqrMagnitude >= maxDistanceSqr) && !(sqrMagnitude >= (float)closestDistanceSqr))
+					if (!(sqrMagnitude >= maxDistanceSqr) && !(sqrMagnitude >= closestDistanceSqr))
 					{
 						// Storing the square as an int truncates it, so ties within one unit
 						// squared keep the earlier target.
@@ -704,7 +704,7 @@ public class BoidSystem : MonoBehaviour
 		}
 		if (neighbourCount != 0)
 		{
-			meanVelocity /= (float)neighbourCount;
+			meanVelocity /= neighbourCount;
 		}
 		return neighbourCount != 0;
 	}
@@ -720,7 +720,7 @@ public class BoidSystem : MonoBehaviour
 				continue;
 			}
 			Vector3 offset = _boidNo.pos - other.pos;
-			if (!(offset.sqrMagnitude >= (float)(_boidNo.visionDistance * _boidNo.visionDistance)))
+			if (!(offset.sqrMagnitude >= _boidNo.visionDistance * _boidNo.visionDistance))
 			{
 				_boidNo.neighboorBoidCenter += other.pos;
 				neighbourCount++;
@@ -728,7 +728,7 @@ public class BoidSystem : MonoBehaviour
 		}
 		if (neighbourCount != 0)
 		{
-			_boidNo.neighboorBoidCenter /= (float)neighbourCount;
+			_boidNo.neighboorBoidCenter /= neighbourCount;
 		}
 		return neighbourCount != 0;
 	}
@@ -748,7 +748,7 @@ public class BoidSystem : MonoBehaviour
 				continue;
 			}
 			float sqrMagnitude = (_boidNo.pos - other.pos).sqrMagnitude;
-			if (!(sqrMagnitude >= (float)visionDistanceSqr))
+			if (!(sqrMagnitude >= visionDistanceSqr))
 			{
 				_boidNo.neighboorBoidCenter += other.pos;
 				centerCount++;
@@ -761,11 +761,11 @@ public class BoidSystem : MonoBehaviour
 		}
 		if (centerCount != 0)
 		{
-			_boidNo.neighboorBoidCenter /= (float)centerCount;
+			_boidNo.neighboorBoidCenter /= centerCount;
 		}
 		if (alignmentCount != 0)
 		{
-			meanVelocity /= (float)alignmentCount;
+			meanVelocity /= alignmentCount;
 		}
 	}
 
@@ -834,13 +834,13 @@ public class BoidSystem : MonoBehaviour
 					}
 					seperationCount++;
 				}
-				if (!(sqrMagnitude >= (float)closestDistanceSqr))
+				if (!(sqrMagnitude >= closestDistanceSqr))
 				{
 					closestDistanceSqr = (int)sqrMagnitude;
 					current.closestNeighboorPosition = neighbour.pos;
 					current.closestNeighboorId = neighbour;
 				}
-				if (!(sqrMagnitude >= (float)visionDistanceSqr))
+				if (!(sqrMagnitude >= visionDistanceSqr))
 				{
 					positionSum += neighbour.pos;
 					centerCount++;
@@ -852,8 +852,8 @@ public class BoidSystem : MonoBehaviour
 				}
 			}
 			current.seperationForce = seperation;
-			current.neighboorBoidCenter = ((centerCount != 0) ? (positionSum / (float)centerCount) : Vector3.zero);
-			current.meanVelocity = ((alignmentCount != 0) ? (velocitySum / (float)alignmentCount) : Vector3.zero);
+			current.neighboorBoidCenter = ((centerCount != 0) ? (positionSum / centerCount) : Vector3.zero);
+			current.meanVelocity = ((alignmentCount != 0) ? (velocitySum / alignmentCount) : Vector3.zero);
 		}
 	}
 
@@ -869,7 +869,7 @@ public class BoidSystem : MonoBehaviour
 			for (int i = 0; i < pathHolder.waypoints.Length; i++)
 			{
 				float sqrMagnitude = (_boid.pos - pathHolder.waypoints[i].position).sqrMagnitude;
-				if (!(sqrMagnitude >= (float)closestDistanceSqr))
+				if (!(sqrMagnitude >= closestDistanceSqr))
 				{
 					closestDistanceSqr = (int)sqrMagnitude;
 					_boid.pathClosestPointNo = i;
@@ -895,7 +895,7 @@ public class BoidSystem : MonoBehaviour
 					continue;
 				}
 				float sqrMagnitude = (current.pos - predatorTransform[i].position).sqrMagnitude;
-				if (!(sqrMagnitude >= (float)closestDistanceSqr) && !(sqrMagnitude >= fleeRadius * fleeRadius))
+				if (!(sqrMagnitude >= closestDistanceSqr) && !(sqrMagnitude >= fleeRadius * fleeRadius))
 				{
 					closestDistanceSqr = (int)sqrMagnitude;
 					closestPredatorPosition = predatorTransform[i].position;
@@ -916,7 +916,7 @@ public class BoidSystem : MonoBehaviour
 		{
 			Vector3 offset = _boid.pos - predatorTransform[i].position;
 			float magnitude = offset.magnitude;
-			if (!(magnitude >= (float)closestDistance) && !(magnitude >= fleeRadius))
+			if (!(magnitude >= closestDistance) && !(magnitude >= fleeRadius))
 			{
 				closestDistance = (int)magnitude;
 				_boid.closestPredatorPosition = predatorTransform[i].position;
@@ -950,7 +950,7 @@ public class BoidSystem : MonoBehaviour
 				}
 				Vector3 offset = _boid.pos - targetTransform[i].position;
 				float magnitude = offset.magnitude;
-				if (!(magnitude >= (float)closestDistance))
+				if (!(magnitude >= closestDistance))
 				{
 					closestDistance = (int)magnitude;
 					_boid.closestNestPosition = targetTransform[i].position;
@@ -978,7 +978,7 @@ public class BoidSystem : MonoBehaviour
 				{
 					targetTransform[i].GetComponent<LandingPoint>().nestingBird = null;
 				}
-				if (!(magnitude >= (float)closestDistance) && targetTransform[i].GetComponent<LandingPoint>().nestingBird == null)
+				if (!(magnitude >= closestDistance) && targetTransform[i].GetComponent<LandingPoint>().nestingBird == null)
 				{
 					closestDistance = (int)magnitude;
 					_boid.closestNestPosition = targetTransform[i].position;
@@ -1630,7 +1630,7 @@ public class BoidSystem : MonoBehaviour
 		}
 		if (livingBoidCount > 0)
 		{
-			meanHunger /= (float)livingBoidCount;
+			meanHunger /= livingBoidCount;
 		}
 	}
 

@@ -286,7 +286,7 @@ public class BoidType
 
 		collisionAlert = false;
 		if (avoidRadius > 0) {
-			if (Physics.Raycast(rayStart, (Vector3)_vel, out hit, avoidRadius, layerMask)) {
+			if (Physics.Raycast(rayStart, _vel, out hit, avoidRadius, layerMask)) {
 				_vel = Vector3.Reflect(_vel.normalized, hit.normal) * mag;
 				float noiseFactor = 0.5f;
 				float noiseXFactor = 0;

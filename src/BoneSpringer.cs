@@ -85,7 +85,7 @@ public class BoneSpringer : MonoBehaviour
     public float getAngle(Vector3 pos1, Vector3 pos2)
     {
         // Planar angle in degrees from pos2 to pos1 on the XY plane, ignoring z.
-        return correctangle((float)(Mathf.Atan2((pos1.y - pos2.y), (pos1.x - pos2.x))) * 180 / Mathf.PI);
+        return correctangle((Mathf.Atan2((pos1.y - pos2.y), (pos1.x - pos2.x))) * 180 / Mathf.PI);
     }
 
     // Update is called once per frame

@@ -95,7 +95,7 @@ public class EchoSystemHeadController : MonoBehaviour
     {
         // Heading in degrees from pos2 to pos1 on the XZ plane, measured from +Z toward +X and
         // wrapped to 0..360.
-        return correctangle((Mathf.Atan2(pos1.x - pos2.x, pos1.z - pos2.z)) * (180.0f / (float)Mathf.PI));
+        return correctangle((Mathf.Atan2(pos1.x - pos2.x, pos1.z - pos2.z)) * (180.0f / Mathf.PI));
     }
 
     /// <summary>
@@ -119,11 +119,11 @@ public class EchoSystemHeadController : MonoBehaviour
             boidFish.lookPoint = boid.closestTargetPosition;
         }
         Vector3 relativePos = boidFish.lookPoint - boidFish.headTransform.position;
-        boidFish.lookAngle.x = (Mathf.Atan2(relativePos.x, relativePos.z)) * (180.0f / (float)Mathf.PI) - 0;
+        boidFish.lookAngle.x = (Mathf.Atan2(relativePos.x, relativePos.z)) * (180.0f / Mathf.PI) - 0;
         float mag = Mathf.Sqrt((relativePos.x * relativePos.x) + (relativePos.z * relativePos.z));
         // Pitch from the rise over the horizontal distance, e.g. rise 1 over distance 1 gives 45
         // degrees.
-        boidFish.lookAngle.y = correctangle((Mathf.Atan2(relativePos.y, mag)) * (180.0f / (float)Mathf.PI));
+        boidFish.lookAngle.y = correctangle((Mathf.Atan2(relativePos.y, mag)) * (180.0f / Mathf.PI));
         Debug.DrawLine(boidFish.headTransform.position, boidFish.lookPoint, Color.magenta);
         // Calculates the fishs Y angle
         angle.x = -Mathf.DeltaAngle(boidFish.lookAngle.x, boid.boidTransform.rotation.eulerAngles.y);

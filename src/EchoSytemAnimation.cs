@@ -81,7 +81,7 @@ public class EchoSytemAnimation : MonoBehaviour
             soundSystem = false;
         if (soundSystem)
         {
-            GameObject audioTransform = (GameObject)UnityEngine.Object.Instantiate(customAudioSourcePrefab, boid.boidTransform.position, Quaternion.identity);
+            GameObject audioTransform = UnityEngine.Object.Instantiate(customAudioSourcePrefab, boid.boidTransform.position, Quaternion.identity);
             audioTransform.transform.parent = boid.boidTransform;
             boidAnim.walkAudioSource = (AudioSource)audioTransform.GetComponent(typeof(AudioSource));
             boidAnim.walkAudioSource.maxDistance = maxSoundDistance * 1;

@@ -73,11 +73,11 @@ public class LipController : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator Init()
 	{
-		while ( ((FishID)((Component)((Component)this).transform).GetComponent( typeof(FishID) ))  ==  (null) )
+		while ( transform.GetComponent<FishID>() == null )
 		{
 			yield return  new WaitForSeconds( 1f );
 		}
-		boid = ((FishID)((Component)((Component)this).transform).GetComponent( typeof(FishID) )).boid;
+		boid = transform.GetComponent<FishID>().boid;
 		active = true;
 		lipBoneBottom = new BoneType();
 		lipBoneBottom.transform = jawBone;
@@ -85,14 +85,14 @@ public class LipController : MonoBehaviour
 		SetNextBiteTime( minBiteTime, maxBiteTime );
 		// Without a prefab there is nothing to instantiate, so sound is turned off even if
 		// soundSystem was set in the inspector.
-		if ( customAudioSourcePrefab  ==  (null) )
+		if ( customAudioSourcePrefab == null )
 		{
 			soundSystem = false;
 		}
 		if ( soundSystem )
 		{
-			GameObject audioTransform = (GameObject)UnityEngine.MonoBehaviour.Instantiate( customAudioSourcePrefab, ((Component)this).transform.position, Quaternion.identity );
-			audioTransform.transform.parent = ((Component)this).transform;
+			GameObject audioTransform = Instantiate( customAudioSourcePrefab, transform.position, Quaternion.identity );
+			audioTransform.transform.parent = transform;
 			audioSource = (AudioSource)audioTransform.GetComponent( typeof(AudioSource) );
 			audioSource.maxDistance = maxSoundDistance * 1f;
 		}
@@ -100,7 +100,7 @@ public class LipController : MonoBehaviour
 
 	public virtual void OnDrawGizmosSelected()
 	{
-		if ( !(bool)jawBone )
+		if ( !jawBone )
 		{
 			return;
 		}

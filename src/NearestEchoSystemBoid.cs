@@ -17,7 +17,7 @@ public class NearestEchoSystemBoid : MonoBehaviour
 
 	public virtual void Start()
 	{
-		echoSystemScripts = (BoidSystem[])(BoidSystem[])UnityEngine.Object.FindObjectsOfType( typeof(BoidSystem) ) as BoidSystem[];
+		echoSystemScripts = UnityEngine.Object.FindObjectsOfType( typeof(BoidSystem) ) as BoidSystem[];
 	}
 
 	/// <summary>
@@ -33,7 +33,7 @@ public class NearestEchoSystemBoid : MonoBehaviour
 		{
 			for ( int i = 0; i < systems[ s ].boid.Count; i++ )
 			{
-				float d = ( ( (Component)this ).transform.position - systems[ s ].boid[ i ].pos ).magnitude;
+				float d = ( transform.position - systems[ s ].boid[ i ].pos ).magnitude;
 				if ( !(d >= closestBoidDistance) )
 				{
 					closestBoidDistance = d;
@@ -42,17 +42,17 @@ public class NearestEchoSystemBoid : MonoBehaviour
 				}
 			}
 		}
-		Vector3 targetDir = closestBoidPosition - ((Component)this).transform.position;
-		float an = Vector3.Angle( ((Component)this).transform.forward, targetDir );
+		Vector3 targetDir = closestBoidPosition - transform.position;
+		float an = Vector3.Angle( transform.forward, targetDir );
 		// The head looks at the nearest boid only if one was found and it lies within viewAngle of
 		// forward. Otherwise it looks 100 units straight ahead.
-		if ( !(an > viewAngle) && found != false )
+		if ( !(an > viewAngle) && found )
 		{
 			headController.target = closestBoidPosition;
 		}
 		else
 		{
-			headController.target = ((Component)this).transform.position + ((Component)this).transform.forward * 100f;
+			headController.target = transform.position + transform.forward * 100f;
 		}
 	}
 

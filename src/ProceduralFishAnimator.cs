@@ -55,8 +55,8 @@ public class ProceduralFishAnimator : MonoBehaviour
 
 	public virtual void Start()
 	{
-		boidSystem = (BoidSystem)((Component)((Component)this).transform).GetComponent( typeof(BoidSystem) );
-		if ( boidSystem  ==  (null) )
+		boidSystem = (BoidSystem)transform.GetComponent( typeof(BoidSystem) );
+		if ( boidSystem == null )
 		{
 			Debug.Log( "Error: boisystem script not found." );
 			enabled = false;
@@ -163,7 +163,7 @@ public class ProceduralFishAnimator : MonoBehaviour
 		// The velocity term is multiplied by 0, so the amplitude is always amp.
 		float osc = Mathf.Sin( fish.freqTimer ) * amp * ( 0f * boid.vel.magnitude + 1f );
 		triQuat = triQuat * Quaternion.Euler( ossilationAxis * osc );
-		if ( fish.tailBone  !=  (null) )
+		if ( fish.tailBone != null )
 		{
 			fish.tailBone.localRotation = triQuat;
 		}
@@ -171,7 +171,7 @@ public class ProceduralFishAnimator : MonoBehaviour
 		// The head swings in phase with the tail, scaled by the bend factor. With the defaults
 		// that is at most 6 degrees when the tail swings 10.
 		headQuat = headQuat * Quaternion.Euler( ossilationAxis * osc * ossilationHeadBendFactor );
-		if ( fish.headBone  !=  (null) )
+		if ( fish.headBone != null )
 		{
 			fish.headBone.localRotation = headQuat;
 		}

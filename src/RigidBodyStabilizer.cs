@@ -19,9 +19,9 @@ public class RigidBodyStabilizer : MonoBehaviour
 	{
 		// Predicts where up will point after the current spin, then applies torque toward
 		// midirection. A lower speed looks further ahead, and the torque grows with speed squared.
-		Vector3 wantedDir = Quaternion.AngleAxis( ( ( ( (Rigidbody)((Component)this).GetComponent( typeof(Rigidbody) ) ).angularVelocity ).magnitude ) * 57.29578f * stability / speed, ( (Rigidbody)((Component)this).GetComponent( typeof(Rigidbody) ) ).angularVelocity ) * ( (Component)this ).transform.up;
+		Vector3 wantedDir = Quaternion.AngleAxis( GetComponent<Rigidbody>().angularVelocity.magnitude * 57.29578f * stability / speed, GetComponent<Rigidbody>().angularVelocity ) * transform.up;
 		Vector3 correctDir = Vector3.Cross( wantedDir, midirection );
-		( (Rigidbody)((Component)this).GetComponent( typeof(Rigidbody) ) ).AddTorque( correctDir * speed * speed );
+		GetComponent<Rigidbody>().AddTorque( correctDir * speed * speed );
 	}
 
 	public virtual void Main()

@@ -14,8 +14,8 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 	private float[] colorVelocity;
 	public TargetState targetState = TargetState.show;
 	private TargetState lastTargetState = TargetState.show;
-	public float guiAlpha = (float) 0;
-	public float t = (float) 0;
+	public float guiAlpha = 0;
+	public float t = 0;
 	public float fadeinoutTime = 2;
 	public UnityEngine.Vector3 centerPosition = UnityEngine.Vector3.zero;
 	public UnityEngine.AnimationCurve animationCurve;
@@ -32,7 +32,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		targetCurrentPositions = new UnityEngine.Vector3[targetTransform.Length];
 		targetDefaultColors = new UnityEngine.Color[targetTransform.Length];
 		colorVelocity = new float[targetTransform.Length];
-		for (int i = (int) 0; i < targetTransform.Length; i++)
+		for (int i = 0; i < targetTransform.Length; i++)
 		{
 			// Stored relative to this object so the layout follows it when it moves.
 			targetDefaultPositions[i] = targetTransform[i].transform.position - this.transform.position;
@@ -42,7 +42,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		}
 		// Empty targetTransform divides by zero here, giving NaN positions.
 		centerPosition /= targetTransform.Length;
-		for (int j = (int) 0; j < targetTransform.Length; j++)
+		for (int j = 0; j < targetTransform.Length; j++)
 		{
 			targetTransform[j].transform.position = centerPosition + this.transform.position;
 			// Pushes each marker 1.5 times its offset from the centre further out, so hiding both
@@ -60,7 +60,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		}
 		// Index 0 is the show sound and index 1 the hide sound; audioClip needs at least two
 		// entries.
-		audioSource.clip = audioClip[(int) 0];
+		audioSource.clip = audioClip[0];
 		audioSource.Play();
 		targetState = TargetState.show;
 	}
@@ -71,7 +71,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 			return;
 		}
 		targetState = TargetState.hide;
-		audioSource.clip = audioClip[(int) 1];
+		audioSource.clip = audioClip[1];
 		audioSource.Play();
 	}
 	/// <summary>
@@ -81,11 +81,11 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 	public virtual System.Collections.IEnumerator  HideAndShow()
 	{
 		targetState = TargetState.hide;
-		audioSource.clip = audioClip[(int) 1];
+		audioSource.clip = audioClip[1];
 		audioSource.Play();
 		yield return new UnityEngine.WaitForSeconds(0.2F);
 		targetState = TargetState.show;
-		audioSource.clip = audioClip[(int) 0];
+		audioSource.clip = audioClip[0];
 		audioSource.Play();
 	}
 	public virtual void  Update()
@@ -94,19 +94,19 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		// the curve.
 		t += UnityEngine.Time.deltaTime / 1;
 		guiAlpha = animationCurve.Evaluate(t);
-		for (int i = (int) 0; i < targetTransform.Length; i++)
+		for (int i = 0; i < targetTransform.Length; i++)
 		{
 			UnityEngine.Vector3 targetPosition = default(UnityEngine.Vector3);
-			float alpha = (float) 0;
+			float alpha = 0;
 			if (targetState == TargetState.show)
 			{
 				targetPosition = targetDefaultPositions[i] + this.transform.position;
-				alpha = (float) 1;
+				alpha = 1;
 			}
 			else if (targetState == TargetState.hide)
 			{
 				targetPosition = targetHidingPositions[i] + this.transform.position;
-				alpha = (float) 0;
+				alpha = 0;
 			}
 			targetTransform[i].transform.position = UnityEngine.Vector3.SmoothDamp(targetTransform[i].transform.position, targetPosition, ref targetVelocity[i], 0.1F);
 			float newAlpha = UnityEngine.Mathf.SmoothDamp(targetTransform[i].color.a, alpha, ref colorVelocity[i], 0.1F);
@@ -120,14 +120,14 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 		{
 			UnityEngine.Debug.Log("hoop");
 			lastTargetState = targetState;
-			for (int j = (int) 0; j < targetTransform.Length; j++)
+			for (int j = 0; j < targetTransform.Length; j++)
 			{
 				targetCurrentPositions[j] = targetTransform[j].transform.position;
 			}
-			t = (float) 0;
-			guiAlpha = (float) 0;
+			t = 0;
+			guiAlpha = 0;
 		}
 		// Clamping after the reset keeps t in 0..1 so curve evaluation never runs past its end.
-		t = UnityEngine.Mathf.Clamp(t, (float) 0, (float) 1);
+		t = UnityEngine.Mathf.Clamp(t, 0, 1);
 	}
 }

@@ -3,21 +3,21 @@ public class Tentacles : UnityEngine.MonoBehaviour
 {
 	public UnityEngine.Transform[] bones;
 	public UnityEngine.Vector3[] defaultRotations;
-	private float time = (float) 0;
-	public float noiseFrequency = (float) 0;
-	public UnityEngine.Vector3 amountVector = new UnityEngine.Vector3((float) 0,(float) 0,(float) 0);
+	private float time = 0;
+	public float noiseFrequency = 0;
+	public UnityEngine.Vector3 amountVector = new UnityEngine.Vector3(0,0,0);
 	public float amplitude = 10;
 	public UnityEngine.Vector3 lastPos;
-	private float seed = (float) 0;
+	private float seed = 0;
 	public virtual void  Start()
 	{
 		defaultRotations = new UnityEngine.Vector3[bones.Length];
-		for (int i = (int) 0; i < bones.Length; i++)
+		for (int i = 0; i < bones.Length; i++)
 		{
 			defaultRotations[i] = bones[i].localEulerAngles;
 		}
 		lastPos = this.transform.position;
-		seed = UnityEngine.Random.Range((float) 0, (float) 1);
+		seed = UnityEngine.Random.Range(0f, 1f);
 	}
 	public virtual void  Update()
 	{
@@ -29,7 +29,7 @@ public class Tentacles : UnityEngine.MonoBehaviour
 		// Noise advances by fixedDeltaTime, not frame time, at half speed when still and faster as
 		// speed times amplitude grows.
 		time += UnityEngine.Time.fixedDeltaTime * noiseFrequency * (0.5F + (vel.magnitude * amplitude));
-		for (int i = (int) 0; i < bones.Length; i++)
+		for (int i = 0; i < bones.Length; i++)
 		{
 			// The seed offsets both noise axes so separate tentacles do not sway alike; the bone
 			// index picks a different noise row per bone.

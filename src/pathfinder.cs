@@ -19,9 +19,9 @@ public class pathfinder : MonoBehaviour
 
 	public virtual void Start()
 	{
-		(((Animation)((Component)this).GetComponent( typeof(Animation) )))["Walk"].layer = 1;
-		(((Animation)((Component)this).GetComponent( typeof(Animation) )))["Walk"].wrapMode = WrapMode.Loop;
-		(((Animation)((Component)this).GetComponent( typeof(Animation) ))).Play( "Walk" );
+		GetComponent<Animation>()["Walk"].layer = 1;
+		GetComponent<Animation>()["Walk"].wrapMode = WrapMode.Loop;
+		GetComponent<Animation>().Play( "Walk" );
 	}
 
 	public virtual void Update()
@@ -41,16 +41,15 @@ public class pathfinder : MonoBehaviour
 		// Height sampling uses the world x and z divided by the terrain size, which assumes the
 		// terrain sits at the origin.
 		float terrainHeight = ts.GetInterpolatedHeight( obj.transform.position.x / ts.size.x, obj.transform.position.z / ts.size.z );
-		Vector3 localOut;
-		obj.transform.localPosition = localOut = new Vector3( obj.transform.localPosition.x, terrainHeight, obj.transform.localPosition.z );
-		(((Animation)((Component)this).GetComponent( typeof(Animation) ))).Blend( "Walk", 1f, 0.5f );
-		(((Animation)((Component)this).GetComponent( typeof(Animation) ))).SyncLayer( 1 );
+		obj.transform.localPosition = new Vector3( obj.transform.localPosition.x, terrainHeight, obj.transform.localPosition.z );
+		GetComponent<Animation>().Blend( "Walk", 1f, 0.5f );
+		GetComponent<Animation>().SyncLayer( 1 );
 		// The walk animation speed follows the distance moved per second, halved. Moving 1 unit in
 		// a 0.02 s frame gives a speed of 25. A paused frame (deltaTime 0) keeps the last speed.
 		Vector3 curVel = lastPos - onPath;
 		lastPos = onPath;
 		if ( UnityEngine.Time.deltaTime > 0 )
-			(((Animation)((Component)this).GetComponent( typeof(Animation) )))["Walk"].speed = curVel.magnitude / UnityEngine.Time.deltaTime / 2f;
+			GetComponent<Animation>()["Walk"].speed = curVel.magnitude / UnityEngine.Time.deltaTime / 2f;
 	}
 
 	public virtual void Main()
