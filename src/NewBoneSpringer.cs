@@ -93,8 +93,7 @@ public class NewBoneSpringer : MonoBehaviour
 
 	public virtual float getAngle( Vector3 pos1, Vector3 pos2 )
 	{
-		// Converts radians to degrees; 57.29578 is 180/pi.
-		return correctangle( Mathf.Atan2( pos1.y - pos2.y, pos1.x - pos2.x ) * 57.29578f );
+		return correctangle( Mathf.Atan2( pos1.y - pos2.y, pos1.x - pos2.x ) * Mathf.Rad2Deg );
 	}
 
 	public virtual void FixedUpdate()

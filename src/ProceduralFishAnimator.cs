@@ -132,7 +132,7 @@ public class ProceduralFishAnimator : MonoBehaviour
 
 	public virtual float getAngle( Vector3 pos1, Vector3 pos2 )
 	{
-		return correctangle( Mathf.Atan2( pos1.x - pos2.x, pos1.z - pos2.z ) * 57.29578f );
+		return correctangle( Mathf.Atan2( pos1.x - pos2.x, pos1.z - pos2.z ) * Mathf.Rad2Deg );
 	}
 
 	public virtual void animate( int boidNo )

@@ -19,7 +19,7 @@ public class RigidBodyStabilizer : MonoBehaviour
 	{
 		// Predicts where up will point after the current spin, then applies torque toward
 		// midirection. A lower speed looks further ahead, and the torque grows with speed squared.
-		Vector3 wantedDir = Quaternion.AngleAxis( GetComponent<Rigidbody>().angularVelocity.magnitude * 57.29578f * stability / speed, GetComponent<Rigidbody>().angularVelocity ) * transform.up;
+		Vector3 wantedDir = Quaternion.AngleAxis( GetComponent<Rigidbody>().angularVelocity.magnitude * Mathf.Rad2Deg * stability / speed, GetComponent<Rigidbody>().angularVelocity ) * transform.up;
 		Vector3 correctDir = Vector3.Cross( wantedDir, midirection );
 		GetComponent<Rigidbody>().AddTorque( correctDir * speed * speed );
 	}
