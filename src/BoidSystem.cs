@@ -508,9 +508,8 @@ public class BoidSystem : MonoBehaviour
 		{
 			syllableText += syllables[UnityEngine.Random.Range(0, syllables.length)];
 		}
-		string firstLetter = string.Empty;
 		// The first character is capitalized; syllables must be non-empty or Substring throws.
-		firstLetter = syllableText.Substring(0, 1);
+		string firstLetter = syllableText.Substring(0, 1);
 		syllableText = syllableText.Remove(0, 1);
 		firstLetter = firstLetter.ToUpper();
 		return firstLetter + syllableText;
@@ -532,10 +531,8 @@ public class BoidSystem : MonoBehaviour
 		waterVolumeBounds = worldBounds;
 		// The inner volume is the boundary collider's bounds shrunk by groundOffset on top and
 		// bottom only; with bounds y from 0 to 10 and groundOffset 0.1 it spans 0.1 to 9.9.
-		Vector3 boundsCorner = waterVolumeBounds.max - new Vector3(0f, groundOffset, 0f);
-		waterVolumeBounds.max = boundsCorner;
-		boundsCorner = waterVolumeBounds.min + new Vector3(0f, groundOffset, 0f);
-		waterVolumeBounds.min = boundsCorner;
+		waterVolumeBounds.max -= new Vector3(0f, groundOffset, 0f);
+		waterVolumeBounds.min += new Vector3(0f, groundOffset, 0f);
 		if (instanceCount > 0)
 		{
 			// Objects spawned here only join the simulation if their prefab carries selfTag, since
@@ -591,8 +588,7 @@ public class BoidSystem : MonoBehaviour
 		target.Clear();
 		for (int i = 0; i < targetCount; i++)
 		{
-			GameObject[] targets = null;
-			targets = GameObject.FindGameObjectsWithTag(targetTag[i]);
+			GameObject[] targets = GameObject.FindGameObjectsWithTag(targetTag[i]);
 			foreach (GameObject gameObject in targets)
 			{
 				var targetObject = new TargetObject
@@ -1419,8 +1415,7 @@ public class BoidSystem : MonoBehaviour
 		mentalArray[4] = MentalState.resting;
 		mentalArray[5] = MentalState.nesting;
 		mentalArray[6] = MentalState.flirting;
-		bool[] enabledStates = null;
-		enabledStates = new bool[7];
+		bool[] enabledStates = new bool[7];
 		enabledStates[0] = targetSystem;
 		enabledStates[1] = wanderSystem;
 		enabledStates[2] = pathSystem;

@@ -81,29 +81,28 @@ public class EchoSystemSmartLook : MonoBehaviour
         if ((boidHead.timer > 2))
         {
             boidHead.timer = 0;
-            int _testLookNo = testLookNo;
-            if (0.Equals(_testLookNo))
+            if (testLookNo == 0)
             {
                 boidHead.lookingMode = LookingMode.lookUp;
                 Debug.Log("UP");
             }
             else
             {
-                if (1.Equals(_testLookNo))
+                if (testLookNo == 1)
                 {
                     boidHead.lookingMode = LookingMode.lookDown;
                     Debug.Log("DOWN");
                 }
                 else
                 {
-                    if (2.Equals(_testLookNo))
+                    if (testLookNo == 2)
                     {
                         boidHead.lookingMode = LookingMode.lookLeft;
                         Debug.Log("LEFT");
                     }
                     else
                     {
-                        if (3.Equals(_testLookNo))
+                        if (testLookNo == 3)
                         {
                             boidHead.lookingMode = LookingMode.lookRight;
                             Debug.Log("RIGHT");

@@ -21,9 +21,6 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 	public UnityEngine.AnimationCurve animationCurve;
 	public UnityEngine.AudioClip[] audioClip;
 	public UnityEngine.AudioSource audioSource;
-	public TargetManagerGUI()
-	{
-	}
 	public virtual void  Start()
 	{
 		targetDefaultPositions = new UnityEngine.Vector3[targetTransform.Length];
@@ -110,8 +107,7 @@ public class TargetManagerGUI : UnityEngine.MonoBehaviour
 			}
 			targetTransform[i].transform.position = UnityEngine.Vector3.SmoothDamp(targetTransform[i].transform.position, targetPosition, ref targetVelocity[i], 0.1F);
 			float newAlpha = UnityEngine.Mathf.SmoothDamp(targetTransform[i].color.a, alpha, ref colorVelocity[i], 0.1F);
-			UnityEngine.Color updatedColorTemp;
-			updatedColorTemp = targetTransform[i].color;
+			UnityEngine.Color updatedColorTemp = targetTransform[i].color;
 			updatedColorTemp.a = newAlpha;
 			targetTransform[i].color = updatedColorTemp;
 		}

@@ -1,13 +1,5 @@
 using System;
 using UnityEngine;
-using Object = System.Object;
-using Array = System.Array;
-using ObsoleteAttribute = System.ObsoleteAttribute;
-using SerializeField = UnityEngine.SerializeField;
-using HeaderAttribute = UnityEngine.HeaderAttribute;
-using RangeAttribute = UnityEngine.RangeAttribute;
-using TooltipAttribute = UnityEngine.TooltipAttribute;
-using SpaceAttribute = UnityEngine.SpaceAttribute;
 
 [Serializable]
 public class TargetObject

@@ -38,18 +38,15 @@ public class Tentacles : UnityEngine.MonoBehaviour
 			// before scaling by amountVector.
 			noise *= 5;
 			float x = defaultRotations[i].x + (noise * amountVector.x);
-			UnityEngine.Vector3 rotationX;
-			rotationX = bones[i].localEulerAngles;
+			UnityEngine.Vector3 rotationX = bones[i].localEulerAngles;
 			rotationX.x = x;
 			bones[i].localEulerAngles = rotationX;
 			float y = defaultRotations[i].y + (noise * amountVector.y);
-			UnityEngine.Vector3 rotationY;
-			rotationY = bones[i].localEulerAngles;
+			UnityEngine.Vector3 rotationY = bones[i].localEulerAngles;
 			rotationY.y = y;
 			bones[i].localEulerAngles = rotationY;
 			float z = defaultRotations[i].z + (noise * amountVector.z);
-			UnityEngine.Vector3 rotationZ;
-			rotationZ = bones[i].localEulerAngles;
+			UnityEngine.Vector3 rotationZ = bones[i].localEulerAngles;
 			rotationZ.z = z;
 			bones[i].localEulerAngles = rotationZ;
 		}
