@@ -686,13 +686,13 @@ public class BoidSystem : MonoBehaviour
 		}
 	}
 
-	public virtual bool CalcMeanVelocity(BoidType _boidNo)
+	public virtual bool CalcMeanVelocity(BoidType _boid)
 	{
 		meanVelocity = Vector3.zero;
 		int neighbourCount = 0;
 		foreach (BoidType other in boid)
 		{
-			if (other != _boidNo && !((other.pos - _boidNo.pos).sqrMagnitude >= alignmentRadius * alignmentRadius))
+			if (other != _boid && !((other.pos - _boid.pos).sqrMagnitude >= alignmentRadius * alignmentRadius))
 			{
 				meanVelocity += other.vel;
 				neighbourCount++;
@@ -705,48 +705,48 @@ public class BoidSystem : MonoBehaviour
 		return neighbourCount != 0;
 	}
 
-	public virtual bool FindBoidsCenter(BoidType _boidNo)
+	public virtual bool FindBoidsCenter(BoidType _boid)
 	{
-		_boidNo.neighboorBoidCenter = Vector3.zero;
+		_boid.neighboorBoidCenter = Vector3.zero;
 		int neighbourCount = 0;
 		foreach (BoidType other in boid)
 		{
-			if (other == _boidNo)
+			if (other == _boid)
 			{
 				continue;
 			}
-			Vector3 offset = _boidNo.pos - other.pos;
-			if (!(offset.sqrMagnitude >= _boidNo.visionDistance * _boidNo.visionDistance))
+			Vector3 offset = _boid.pos - other.pos;
+			if (!(offset.sqrMagnitude >= _boid.visionDistance * _boid.visionDistance))
 			{
-				_boidNo.neighboorBoidCenter += other.pos;
+				_boid.neighboorBoidCenter += other.pos;
 				neighbourCount++;
 			}
 		}
 		if (neighbourCount != 0)
 		{
-			_boidNo.neighboorBoidCenter /= neighbourCount;
+			_boid.neighboorBoidCenter /= neighbourCount;
 		}
 		return neighbourCount != 0;
 	}
 
-	public virtual void CalculateFlockBehavior(BoidType _boidNo)
+	public virtual void CalculateFlockBehavior(BoidType _boid)
 	{
-		_boidNo.neighboorBoidCenter = Vector3.zero;
+		_boid.neighboorBoidCenter = Vector3.zero;
 		meanVelocity = Vector3.zero;
 		int centerCount = 0;
 		int alignmentCount = 0;
 		float alignmentRadiusSqr = alignmentRadius * alignmentRadius;
-		int visionDistanceSqr = _boidNo.visionDistance * _boidNo.visionDistance;
+		int visionDistanceSqr = _boid.visionDistance * _boid.visionDistance;
 		foreach (BoidType other in boid)
 		{
-			if (other == _boidNo)
+			if (other == _boid)
 			{
 				continue;
 			}
-			float sqrMagnitude = (_boidNo.pos - other.pos).sqrMagnitude;
+			float sqrMagnitude = (_boid.pos - other.pos).sqrMagnitude;
 			if (!(sqrMagnitude >= visionDistanceSqr))
 			{
-				_boidNo.neighboorBoidCenter += other.pos;
+				_boid.neighboorBoidCenter += other.pos;
 				centerCount++;
 			}
 			if (!(sqrMagnitude >= alignmentRadiusSqr))
@@ -757,7 +757,7 @@ public class BoidSystem : MonoBehaviour
 		}
 		if (centerCount != 0)
 		{
-			_boidNo.neighboorBoidCenter /= centerCount;
+			_boid.neighboorBoidCenter /= centerCount;
 		}
 		if (alignmentCount != 0)
 		{

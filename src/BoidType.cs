@@ -688,10 +688,10 @@ public class BoidType
 
 	public virtual float CheckDistance(Vector3 _targetPos)
 	{
-		Vector3 dirToEnemy = _targetPos - pos;
+		Vector3 dirToTarget = _targetPos - pos;
 		// Walkers measure distance in the XZ plane only, so height differences on slopes do not
 		// stop them from arriving.
-		return animalType == AnimalType.walking ? Mathf.Sqrt(dirToEnemy.x * dirToEnemy.x + dirToEnemy.z * dirToEnemy.z) : dirToEnemy.magnitude;
+		return animalType == AnimalType.walking ? Mathf.Sqrt(dirToTarget.x * dirToTarget.x + dirToTarget.z * dirToTarget.z) : dirToTarget.magnitude;
 	}
 
 	/// <summary>
@@ -700,10 +700,10 @@ public class BoidType
 	/// <param name="_targetPos">Target position.</param>
 	public virtual Vector3 Arrive(Vector3 _targetPos, float arriveRadius)
 	{
-		Vector3 dirToEnemy = _targetPos - pos;
+		Vector3 dirToTarget = _targetPos - pos;
 
 		if (animalType == AnimalType.walking)
-			dirToEnemy.y = 0;
+			dirToTarget.y = 0;
 
 		float distanceToTarget = CheckDistance(_targetPos);
 		if (distanceToTarget > 0) {
@@ -721,7 +721,7 @@ public class BoidType
 		}
 
 		arrived = false;
-		return Vector3.Normalize(dirToEnemy);
+		return Vector3.Normalize(dirToTarget);
 	}
 
 	/// <summary>

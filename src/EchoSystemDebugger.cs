@@ -112,22 +112,22 @@ private Graph myGraph2 ;
 		
 		
 		if(_boid==null)  return;
-		Transform oldBoidGo = _boid.boidTransform;
+		Transform boidTransform = _boid.boidTransform;
 		
 		if (System.Convert.ToBoolean(_showPathHistory)) {
-			TrailRenderer oldTrail ;
-			if (oldBoidGo.GetComponent(typeof(TrailRenderer))==null) {
-				oldTrail = oldBoidGo.gameObject.AddComponent(typeof(TrailRenderer)) as TrailRenderer;
+			TrailRenderer trail ;
+			if (boidTransform.GetComponent(typeof(TrailRenderer))==null) {
+				trail = boidTransform.gameObject.AddComponent(typeof(TrailRenderer)) as TrailRenderer;
 			}else{
-				oldTrail  = oldBoidGo.gameObject.GetComponent(typeof(TrailRenderer)) as TrailRenderer;
+				trail  = boidTransform.gameObject.GetComponent(typeof(TrailRenderer)) as TrailRenderer;
 			}	
 			// Trail settings are reapplied even to an existing TrailRenderer, so every selected
 			// boid shows the same 10 second, 0.4 wide trail.
-			oldTrail .time = 10.0f;
-			oldTrail .startWidth= 0.4f;
-			oldTrail .endWidth= 0.4f;
-		} else if (oldBoidGo != null) {
-			Destroy (oldBoidGo.GetComponent(typeof(TrailRenderer)) as TrailRenderer  );
+			trail .time = 10.0f;
+			trail .startWidth= 0.4f;
+			trail .endWidth= 0.4f;
+		} else if (boidTransform != null) {
+			Destroy (boidTransform.GetComponent(typeof(TrailRenderer)) as TrailRenderer  );
 		}
 	}
 
@@ -331,38 +331,38 @@ public virtual void OnDrawGizmos () {
 	if (mainCamTransform == null)
 	return;
 
-  	SmoothCameraOrbit myCamera = mainCamTransform.GetComponent(typeof(SmoothCameraOrbit)) as SmoothCameraOrbit  ;
-	if (myCamera == null) {
-		myCamera = mainCamTransform.gameObject.AddComponent(typeof(SmoothCameraOrbit)) as SmoothCameraOrbit  ;
+  	SmoothCameraOrbit orbitCamera = mainCamTransform.GetComponent(typeof(SmoothCameraOrbit)) as SmoothCameraOrbit  ;
+	if (orbitCamera == null) {
+		orbitCamera = mainCamTransform.gameObject.AddComponent(typeof(SmoothCameraOrbit)) as SmoothCameraOrbit  ;
 		// The distance is set only when the orbit component is freshly added, so a preconfigured
 		// one keeps its own value.
-		myCamera.distance = debugCameraDistance;
+		orbitCamera.distance = debugCameraDistance;
 	}
 
-	SmoothLookAt myCamera2 = mainCamTransform.GetComponent(typeof(SmoothLookAt)) as SmoothLookAt ;
-	if (myCamera2 ==null)
-		myCamera2 = mainCamTransform.gameObject.AddComponent(typeof(SmoothLookAt)) as SmoothLookAt  ;
+	SmoothLookAt lookAtCamera = mainCamTransform.GetComponent(typeof(SmoothLookAt)) as SmoothLookAt ;
+	if (lookAtCamera ==null)
+		lookAtCamera = mainCamTransform.gameObject.AddComponent(typeof(SmoothLookAt)) as SmoothLookAt  ;
 
 
 	
-	if (myCamera != null)
-		myCamera.enabled = false;
-	if (myCamera2 != null)
-		myCamera2.enabled = false;
+	if (orbitCamera != null)
+		orbitCamera.enabled = false;
+	if (lookAtCamera != null)
+		lookAtCamera.enabled = false;
 
 	
 	if (mainCamType == 0)
 		mainCamTransform.position = mainCameraDefaultPosition;
 
 	if (mainCamType == 1) {//defaultCam-----------------------------------
-		myCamera.enabled = true;
-		myCamera.target = activeBoid != null ? activeBoid.boidTransform : null;
+		orbitCamera.enabled = true;
+		orbitCamera.target = activeBoid != null ? activeBoid.boidTransform : null;
 	}
 
 
 	if (mainCamType == 2) { //cloud cam-----------------------------------
-		myCamera2.enabled = true;
-		myCamera2.target = activeBoid != null ? activeBoid.boidTransform : null;
+		lookAtCamera.enabled = true;
+		lookAtCamera.target = activeBoid != null ? activeBoid.boidTransform : null;
 	}
 
 

@@ -63,13 +63,13 @@ public class EchoSystemHeadController : MonoBehaviour
                 continue;
             }
             heads[i] = new BoidHeads();
-            BoidHeads boidFish = heads[i];
+            BoidHeads boidHead = heads[i];
             // With an empty bone name the head transform stays unset, and Update skips that boid.
             if (headBoneName != string.Empty)
             {
-                boidFish.headTransform = BoneType.findBone(boid.boidTransform, headBoneName);
-                boidFish.headBoneDefaultRotation = boidFish.headTransform.localRotation;
-                Debug.Log("head" + boidFish.headTransform.localRotation);
+                boidHead.headTransform = BoneType.findBone(boid.boidTransform, headBoneName);
+                boidHead.headBoneDefaultRotation = boidHead.headTransform.localRotation;
+                Debug.Log("head" + boidHead.headTransform.localRotation);
             }
         }
         boidTransforms = transforms;
@@ -106,30 +106,30 @@ public class EchoSystemHeadController : MonoBehaviour
     {
         Vector3 angle = new Vector3();
         BoidType boid = boidSystem.boid[boidNo];
-        BoidHeads boidFish = boidFishArray[boidNo];
-        boidFish.lookTimer = boidFish.lookTimer + Time.deltaTime;
+        BoidHeads boidHead = boidFishArray[boidNo];
+        boidHead.lookTimer = boidHead.lookTimer + Time.deltaTime;
         // A wandering boid looks at its wander target; any other status looks at the closest
         // target.
         if (boid.mentalState == MentalState.wandering)
         {
-            boidFish.lookPoint = boid.wanderTargetPos;
+            boidHead.lookPoint = boid.wanderTargetPos;
         }
         else
         {
-            boidFish.lookPoint = boid.closestTargetPosition;
+            boidHead.lookPoint = boid.closestTargetPosition;
         }
-        Vector3 relativePos = boidFish.lookPoint - boidFish.headTransform.position;
-        boidFish.lookAngle.x = (Mathf.Atan2(relativePos.x, relativePos.z)) * (180.0f / Mathf.PI) - 0;
+        Vector3 relativePos = boidHead.lookPoint - boidHead.headTransform.position;
+        boidHead.lookAngle.x = (Mathf.Atan2(relativePos.x, relativePos.z)) * (180.0f / Mathf.PI) - 0;
         float mag = Mathf.Sqrt((relativePos.x * relativePos.x) + (relativePos.z * relativePos.z));
         // Pitch from the rise over the horizontal distance, e.g. rise 1 over distance 1 gives 45
         // degrees.
-        boidFish.lookAngle.y = correctangle((Mathf.Atan2(relativePos.y, mag)) * (180.0f / Mathf.PI));
-        Debug.DrawLine(boidFish.headTransform.position, boidFish.lookPoint, Color.magenta);
+        boidHead.lookAngle.y = correctangle((Mathf.Atan2(relativePos.y, mag)) * (180.0f / Mathf.PI));
+        Debug.DrawLine(boidHead.headTransform.position, boidHead.lookPoint, Color.magenta);
         // Calculates the fishs Y angle
-        angle.x = -Mathf.DeltaAngle(boidFish.lookAngle.x, boid.boidTransform.rotation.eulerAngles.y);
+        angle.x = -Mathf.DeltaAngle(boidHead.lookAngle.x, boid.boidTransform.rotation.eulerAngles.y);
         // Unity pitches nose-down positive, so the body's pitch is negated. DeltaAngle picks the
         // shortest signed difference, so 350 against 10 gives 20 rather than -340.
-        angle.y = Mathf.DeltaAngle(boidFish.lookAngle.y, -boid.boidTransform.rotation.eulerAngles.x);
+        angle.y = Mathf.DeltaAngle(boidHead.lookAngle.y, -boid.boidTransform.rotation.eulerAngles.x);
         return angle;
     }
 
@@ -139,8 +139,8 @@ public class EchoSystemHeadController : MonoBehaviour
         for (int i = 0; i < boidFishArray.Length; i++)
         {
             BoidType boid = boidSystem.boid[i];
-            BoidHeads boidFish = boidFishArray[i];
-            if (boidFish.headTransform == null)
+            BoidHeads boidHead = boidFishArray[i];
+            if (boidHead.headTransform == null)
                 continue;
             // rotation velocity vector for the head
             Vector3 headRotVelocity = new Vector3();
@@ -161,16 +161,16 @@ public class EchoSystemHeadController : MonoBehaviour
             }
             // Lerp the current rotation value of the head to the rotation velocity with smooth angles.
             // This prevents snapping of the head transform when smooth is small. 
-            boidFish.headRotx = Mathf.LerpAngle(boidFish.headRotx, headRotVelocity.x, headSmooth);
-            boidFish.headRoty = Mathf.LerpAngle(boidFish.headRoty, headRotVelocity.y, headSmooth);
+            boidHead.headRotx = Mathf.LerpAngle(boidHead.headRotx, headRotVelocity.x, headSmooth);
+            boidHead.headRoty = Mathf.LerpAngle(boidHead.headRoty, headRotVelocity.y, headSmooth);
             // Quaternion angle axis for X rotation
-            Quaternion headRotX = Quaternion.AngleAxis((boidFish.headRotx), headUpVector);
+            Quaternion headRotX = Quaternion.AngleAxis((boidHead.headRotx), headUpVector);
             // Quaternion angle axis for Y rotation
-            Quaternion headRotY = Quaternion.AngleAxis((boidFish.headRoty), headForwardVector);
+            Quaternion headRotY = Quaternion.AngleAxis((boidHead.headRoty), headForwardVector);
             // final quaternion of the head rotations
-            Quaternion finalRotation = boidFish.headBoneDefaultRotation * headRotX;
+            Quaternion finalRotation = boidHead.headBoneDefaultRotation * headRotX;
             finalRotation *= headRotY;
-            boidFish.headTransform.localRotation = finalRotation;
+            boidHead.headTransform.localRotation = finalRotation;
         }
     }
 

@@ -81,9 +81,9 @@ public class EchoSytemAnimation : MonoBehaviour
             soundSystem = false;
         if (soundSystem)
         {
-            GameObject audioTransform = UnityEngine.Object.Instantiate(customAudioSourcePrefab, boid.boidTransform.position, Quaternion.identity);
-            audioTransform.transform.parent = boid.boidTransform;
-            boidAnim.walkAudioSource = (AudioSource)audioTransform.GetComponent(typeof(AudioSource));
+            GameObject audioObject = UnityEngine.Object.Instantiate(customAudioSourcePrefab, boid.boidTransform.position, Quaternion.identity);
+            audioObject.transform.parent = boid.boidTransform;
+            boidAnim.walkAudioSource = (AudioSource)audioObject.GetComponent(typeof(AudioSource));
             boidAnim.walkAudioSource.maxDistance = maxSoundDistance * 1;
             boidAnim.walkAudioSource.clip = walkSound;
         }
@@ -186,17 +186,17 @@ public class EchoSytemAnimation : MonoBehaviour
 
     public virtual void Animate()
     {
-        float temp2 = new Vector3(boid.realVelocity.x, 0, boid.realVelocity.z).magnitude;
+        float groundSpeed = new Vector3(boid.realVelocity.x, 0, boid.realVelocity.z).magnitude;
         // Speed as a fraction of current max; a resting boid (max 0) counts as standing.
-        float temp3 = boid.currentMaxSpeed > 0 ? temp2 / boid.currentMaxSpeed : 0;
+        float speedFraction = boid.currentMaxSpeed > 0 ? groundSpeed / boid.currentMaxSpeed : 0;
         if (mechanim)
         {
-            _animator.SetFloat(mechanimSpeedText, temp3);
+            _animator.SetFloat(mechanimSpeedText, speedFraction);
             // Turn is the heading of the movement relative to the body, 0 when moving straight ahead.
             Vector3 localVelocity = boid.boidTransform.InverseTransformDirection(boid.realVelocity);
             _animator.SetFloat(mechanimTurnText, Mathf.Atan2(localVelocity.x, localVelocity.z));
             _animator.SetBool(mechanimOnGroundText, boid.isGrounded);
-            if (boid.mentalState == MentalState.targeting && temp2 < 0.1 && boid.arrived)
+            if (boid.mentalState == MentalState.targeting && groundSpeed < 0.1 && boid.arrived)
                 _animator.SetBool(mechanimAttackText, true);
             else
                 _animator.SetBool(mechanimAttackText, false);
@@ -207,7 +207,7 @@ public class EchoSytemAnimation : MonoBehaviour
             AnimatorStateInfo State = _animator.GetCurrentAnimatorStateInfo(0);
             // Playback speed follows movement only while the base layer's "Blend Tree" is active.
             if (State.nameHash == Animator.StringToHash("Base Layer.Blend Tree"))
-                _animator.speed = temp3 * walkAnimCoefficient;
+                _animator.speed = speedFraction * walkAnimCoefficient;
         }
         else
         {
@@ -243,17 +243,17 @@ public class EchoSytemAnimation : MonoBehaviour
                     else
                     {
                         // ATTACKING
-                        if (boid.mentalState == MentalState.targeting && temp2 < 0.1 && boid.arrived)
+                        if (boid.mentalState == MentalState.targeting && groundSpeed < 0.1 && boid.arrived)
                             _animation.CrossFade(attackAnimName, 0.1f);
                         else
                         {
                             // IDLE
-                            if (temp2 < 0.1)
+                            if (groundSpeed < 0.1)
                                 _animation.CrossFade(idleAnimName, 0.25f);
                             else
                             {
                                 // RUNNING
-                                if (temp2 > boid.walkSpeed)
+                                if (groundSpeed > boid.walkSpeed)
                                     _animation.CrossFade(runAnimName, 0.25f);
                                 else
                                     // WALKING
@@ -263,19 +263,19 @@ public class EchoSytemAnimation : MonoBehaviour
                     }
                 }
                 // speed based animations
-                if (temp2 > boid.walkSpeed)
+                if (groundSpeed > boid.walkSpeed)
                 {
                     // The run phase advances in proportion to ground speed, so the legs keep pace
                     // with the body.
                     if (boidAnim.runAnim != null)
-                        boidAnim.runAnim.normalizedTime = boidAnim.runAnim.normalizedTime + temp2 * runAnimCoefficient * Time.deltaTime;
+                        boidAnim.runAnim.normalizedTime = boidAnim.runAnim.normalizedTime + groundSpeed * runAnimCoefficient * Time.deltaTime;
                     if (soundSystem && boidAnim.runAnim != null)
                         WalkSound(boidAnim, boidAnim.runAnim.normalizedTime, Time.deltaTime);
                 }
                 else
                 {
                     if (boidAnim.walkAnim != null)
-                        boidAnim.walkAnim.normalizedTime = boidAnim.walkAnim.normalizedTime + temp2 * walkAnimCoefficient * Time.deltaTime;
+                        boidAnim.walkAnim.normalizedTime = boidAnim.walkAnim.normalizedTime + groundSpeed * walkAnimCoefficient * Time.deltaTime;
                     if (soundSystem && boidAnim.walkAnim != null)
                         WalkSound(boidAnim, boidAnim.walkAnim.normalizedTime, Time.deltaTime);
                 }

@@ -116,26 +116,26 @@ public class EchoSytemFligtAnimation : MonoBehaviour
     /// <summary>
     /// Same two-beat logic as the walking version: one sound per half of each flap cycle.
     /// </summary>
-    public virtual void WalkSound(BoidFlightAnim boidAnimArray, float _time)
+    public virtual void WalkSound(BoidFlightAnim boidAnim, float _time)
     {
         bool isStepped = false;
-        if (boidAnimArray.walkCount == 0 && _time >= 0.0 && _time < 0.5f)
+        if (boidAnim.walkCount == 0 && _time >= 0.0 && _time < 0.5f)
         {
             //Footstep 1
-            boidAnimArray.walkCount = 1;
+            boidAnim.walkCount = 1;
             isStepped = true;
         }
-        if (boidAnimArray.walkCount == 1 && _time >= 0.5f && _time < 1.0f)
+        if (boidAnim.walkCount == 1 && _time >= 0.5f && _time < 1.0f)
         {
             //Footstep 2
-            boidAnimArray.walkCount = 0;
+            boidAnim.walkCount = 0;
             isStepped = true;
         }
         if (isStepped)
         {
-            boidAnimArray.audioSource.pitch = (1 + UnityEngine.Random.Range(-0.1f, 0.1f));
-            boidAnimArray.audioSource.Play();
-            boidAnimArray.audioSource.volume = walkSoundVolume;
+            boidAnim.audioSource.pitch = (1 + UnityEngine.Random.Range(-0.1f, 0.1f));
+            boidAnim.audioSource.Play();
+            boidAnim.audioSource.volume = walkSoundVolume;
         }
     }
 

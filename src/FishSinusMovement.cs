@@ -42,7 +42,7 @@ public class FishSinusMovement : MonoBehaviour
 
 	public int boneCount;
 
-	private bool meth = true;
+	private bool distanceByIndex = true;
 
 	public virtual Transform FindBone(Transform _parent, string bonename)
 	{
@@ -169,7 +169,7 @@ public class FishSinusMovement : MonoBehaviour
 			float _distance = totalLength > 0 ? bone.distance / totalLength : 0;
 
 			// Method select ----------------------------------------------
-			if (meth)
+			if (distanceByIndex)
 				_distance = _bones.Length > 1 ? ((float)i + 0f) / (float)(_bones.Length - 1) : 0;
 			//-------------------------------------------------------------
 

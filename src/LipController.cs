@@ -91,9 +91,9 @@ public class LipController : MonoBehaviour
 		}
 		if ( soundSystem )
 		{
-			GameObject audioTransform = Instantiate( customAudioSourcePrefab, transform.position, Quaternion.identity );
-			audioTransform.transform.parent = transform;
-			audioSource = (AudioSource)audioTransform.GetComponent( typeof(AudioSource) );
+			GameObject audioObject = Instantiate( customAudioSourcePrefab, transform.position, Quaternion.identity );
+			audioObject.transform.parent = transform;
+			audioSource = (AudioSource)audioObject.GetComponent( typeof(AudioSource) );
 			audioSource.maxDistance = maxSoundDistance * 1f;
 		}
 	}

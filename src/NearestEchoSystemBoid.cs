@@ -43,10 +43,10 @@ public class NearestEchoSystemBoid : MonoBehaviour
 			}
 		}
 		Vector3 targetDir = closestBoidPosition - transform.position;
-		float an = Vector3.Angle( transform.forward, targetDir );
+		float angle = Vector3.Angle( transform.forward, targetDir );
 		// The head looks at the nearest boid only if one was found and it lies within viewAngle of
 		// forward. Otherwise it looks 100 units straight ahead.
-		if ( !(an > viewAngle) && found )
+		if ( !(angle > viewAngle) && found )
 		{
 			headController.target = closestBoidPosition;
 		}
