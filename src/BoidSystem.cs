@@ -387,7 +387,7 @@ public class BoidSystem : MonoBehaviour
 			Vector3 worldPosition = ((spawnPoints.Length != 0) ? spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)].transform.position : boundaryCube.transform.position);
 			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(boidGameObjects[UnityEngine.Random.Range(0, boidGameObjects.Length)], worldPosition + UnityEngine.Random.onUnitSphere * instanceSpawnRadius, Quaternion.identity);
 			obj.SetActive(true);
-			obj.transform.parent = base.transform;
+			obj.transform.parent = transform;
 		}
 	}
 
@@ -397,7 +397,7 @@ public class BoidSystem : MonoBehaviour
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(boidGameObjects[UnityEngine.Random.Range(0, boidGameObjects.Length)], pos, Quaternion.identity);
 			gameObject.SetActive(true);
-			gameObject.transform.parent = base.transform;
+			gameObject.transform.parent = transform;
 			AddBoid(gameObject);
 			livingBoidCount++;
 		}
@@ -414,7 +414,7 @@ public class BoidSystem : MonoBehaviour
 		boidType.boidTransform = go.transform;
 		FishID fishID = go.AddComponent<FishID>();
 		fishID.boid = boidType;
-		fishID.species = base.transform.GetComponent<BoidSystem>();
+		fishID.species = transform.GetComponent<BoidSystem>();
 		// The random variation scales the object once here, and defaultScale stores the varied
 		// size that life-based scaling multiplies.
 		boidType.boidTransform.localScale *= 1f + boidType.variation;

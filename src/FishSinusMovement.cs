@@ -156,8 +156,7 @@ public class FishSinusMovement : MonoBehaviour
 		rotationCoefficient = Mathf.Lerp(rotationCoefficient, rot, Time.deltaTime * 4);
 		oldYaw = yaw;
 
-		float fr = frequency;
-		time += Time.deltaTime * (speed + idleSwimming) * fr;
+		time += Time.deltaTime * (speed + idleSwimming) * frequency;
 
 		Vector3 rotationVector;
 		float sine;
